@@ -356,8 +356,8 @@ namespace ShanghaiLib
 
             var pairIdInc = 0;
             // Faces are assigned by repeatedly taking free tiles and marking them removed. Because
-            // every group is free at the time it is taken, playing the groups in reverse order
-            // always clears the board.
+            // every group is free at the time it is taken, playing the groups in the order they were
+            // assigned always clears the board.
             while (getAliveHaiCount() > 0)
             {
                 var selectableHaiList = getSelectableHaiList();

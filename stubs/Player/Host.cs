@@ -1,0 +1,144 @@
+// The host's part of the Player: builds the scenes of the scene table, runs frames and delivers the
+// typed commands to the engine stand-in. No game logic lives here.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Host
+	{
+		// Starts a fresh runtime on the named scene (the first scene when none is named).
+		public static void Start(string scene = null)
+		{
+			Engine.Reset();
+			Engine.SceneTable = Build;
+			Engine.LoadFirst(scene ?? SceneTable.First);
+		}
+
+		static Action Build(string name)
+		{
+			if (!SceneTable.Scenes.TryGetValue(name, out SceneTable.Scene scene)) return null;
+			return () =>
+			{
+				var root = new GameObject(name, scene.Components);
+				foreach (Component c in root.components.ToArray())
+				{
+					Serialized.Fill(c, root, scene.Lengths, new HashSet<Type> { c.GetType() });
+				}
+			};
+		}
+
+		public static string Scene { get { return Engine.LoadedLevelName; } }
+
+		public static void Wait(float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Round(seconds / Engine.FrameTime));
+			for (int i = 0; i < frames; i++) Engine.Step();
+		}
+
+		// An object by its hierarchy path: the root's name, then the children's names, slash-separated.
+		public static GameObject Find(string path)
+		{
+			string[] parts = path.Trim('/').Split('/', 2);
+			foreach (GameObject root in Engine.Roots())
+			{
+				if (root.name != parts[0]) continue;
+				Transform found = parts.Length == 1 ? root.transform : root.transform.FindChild(parts[1]);
+				if (found != null) return found.gameObject;
+			}
+			return null;
+		}
+
+		static GameObject Target(string path)
+		{
+			GameObject go = Find(path);
+			if (go == null) Console.WriteLine("[Player] no object at " + path);
+			return go;
+		}
+
+		// A tap as NGUI delivers it: OnPress(true), then a frame later OnPress(false) and OnClick.
+		public static void Click(string path)
+		{
+			GameObject go = Target(path);
+			if (go == null) return;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Engine.Step();
+			if (!go) return;
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			Engine.Step();
+		}
+
+		public static void Send(string path, string method, string arg)
+		{
+			GameObject go = Target(path);
+			if (go == null) return;
+			go.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
+			Engine.Step();
+		}
+
+		public static void Pause(bool pause)
+		{
+			Engine.Pause(pause);
+			Engine.Step();
+		}
+
+		// The screen as text: the active hierarchy, each object with its components.
+		public static string Dump(string path = null)
+		{
+			var sb = new StringBuilder();
+			IEnumerable<GameObject> roots = path == null ? Engine.Roots() : new[] { Target(path) }.Where(g => g != null);
+			foreach (GameObject root in roots) Dump(root, 0, sb);
+			return sb.ToString();
+		}
+
+		static void Dump(GameObject go, int depth, StringBuilder sb)
+		{
+			if (!go.activeSelf) return;
+			sb.Append(new string(' ', depth * 2)).Append(go.name);
+			string[] parts = go.components.Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToArray();
+			if (parts.Length > 0) sb.Append(" [").Append(string.Join(", ", parts)).Append(']');
+			sb.AppendLine();
+			foreach (Transform child in go.transform.children) Dump(child.gameObject, depth + 1, sb);
+		}
+
+		// One typed command; false for quit.
+		public static bool Command(string line)
+		{
+			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) return true;
+			switch (words[0])
+			{
+				case "wait":
+					Wait(words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
+					break;
+				case "click" when words.Length > 1:
+					Click(words[1]);
+					break;
+				case "send" when words.Length > 2:
+					string[] rest = words[2].Split(' ', 2);
+					Send(words[1], rest[0], rest.Length > 1 ? rest[1] : null);
+					break;
+				case "pause":
+					Pause(true);
+					break;
+				case "resume":
+					Pause(false);
+					break;
+				case "dump":
+					Console.Write(Dump(words.Length > 1 ? words[1] : null));
+					break;
+				case "quit":
+					return false;
+				default:
+					Console.WriteLine("[Player] commands: wait <seconds>, click <path>, send <path> <Method> [arg], pause, resume, dump [path], quit");
+					break;
+			}
+			return true;
+		}
+	}
+}
