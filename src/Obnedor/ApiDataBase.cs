@@ -28,7 +28,7 @@ namespace Obnedor
         {
             // Every failure is raised as ArgumentException, which the callers catch to show the
             // communication error popup.
-            if (requestData.errorType != MFRequestData.ErrorType.NONE)
+            if (requestData.errorType != MFRequestErrorType.Non)
             {
                 // 不明なエラー
                 throw new ArgumentException();

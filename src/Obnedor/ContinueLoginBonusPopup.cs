@@ -48,8 +48,8 @@ namespace Obnedor
             // The before view shows the count held before this bonus; the after view adds
             // ContinueItemNum to it.
             int possessionCount = LoginBonusManager.GetBeforePossessionCount(MainLoginBonus.ContinueItem);
-            beforeItemView.UpdateView(MainLoginBonus.ContinueItem, possessionCount);
-            afterItemView.UpdateView(MainLoginBonus.ContinueItem, possessionCount + MainLoginBonus.ContinueItemNum);
+            beforeItemView.UpdateView(MainLoginBonus.ContinueItem, possessionCount, 0);
+            afterItemView.UpdateView(MainLoginBonus.ContinueItem, possessionCount + MainLoginBonus.ContinueItemNum, 0);
             // Format arguments in order: consecutive days, item name, amount.
             Body = string.Format(Localization.Get("popup_continue_login_bonus_body"),
                                     MainLoginBonus.ContinueDates,

@@ -485,7 +485,7 @@ namespace Obnedor
                                 () => StartCoroutine( SendStageInfo( maxStage, callback ) ) );
                         }
                     },
-                    type: "set",
+                    method: "set",
                     param: CommunicationUtil.CreateParam( param ) );
 
                 while( !isFinish )

@@ -164,7 +164,7 @@ namespace Obnedor
 			yield return StartCoroutine(req.StartRequest("shop_list", string.Empty, MFRequest.ConnectionMode.Normal));
 			DeviceConsole.Log("-OZ-:shop_list got");
 
-			if (req.requestData.errorType == MFRequest.ErrorType.NONE)
+			if (req.requestData.errorType == MFRequestErrorType.Non)
 			{
 				DeviceConsole.Log("-OZ-:shop_list change to Dictionary");
 				Dictionary<string, object> list = ObnedorTools.ToSimpleDictionary(req.requestData.data);

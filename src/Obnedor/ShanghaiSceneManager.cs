@@ -2228,7 +2228,7 @@ namespace Obnedor
                     status.SetMainStatus(mainStatus);
                     OpenDeadlockPopup();
                 }  catch (ArgumentException) {
-                    PopupUtil.CommunicationError(result);
+                    PopupUtil.CommunicationError(result, false);
                 }
                 Indicator.Stop();
             }, CommunicationUtil.CreateParam(param));

@@ -184,7 +184,7 @@ namespace Obnedor
             }, ()=>
             {
                 StartCoroutine(FailureBuyItem());
-            });
+            }, string.Empty);
 
         }
 

@@ -133,7 +133,7 @@ namespace Obnedor
 					scene.OnInfiniteStageRetryCount();	// ボタンはCommonManagerで持ってないから
 					base.OnClickLeftButton();
 				}catch(System.ArgumentException){
-					if (result.errorType == MFRequestData.ERROR_TYPE_WEBAPI &&
+					if (result.errorType == MFRequestErrorType.Non &&
 					    result.responseCode == "4119") {
 						// カテゴリに紐付けられてない
 						PopupUtil.CommunicationError(result, false);

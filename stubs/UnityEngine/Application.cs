@@ -27,7 +27,13 @@ namespace UnityEngine
 		public static void LoadLevel(string name)
 		{
 			Console.WriteLine("[Player] LoadLevel(\"" + name + "\") requested");
-			Engine.LoadLevel(name);
+			Engine.LoadLevel(name, false);
+		}
+
+		public static void LoadLevelAdditive(string name)
+		{
+			Console.WriteLine("[Player] LoadLevelAdditive(\"" + name + "\") requested");
+			Engine.LoadLevel(name, true);
 		}
 
 		public static void OpenURL(string url)

@@ -23,6 +23,12 @@ namespace UnityEngine
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 
+		public T GetComponentInChildren<T>()
+		{
+			T[] found = go.GetComponentsInChildren<T>();
+			return found.Length > 0 ? found[0] : default(T);
+		}
+
 		public void SendMessage(string methodName) { go.SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
@@ -58,9 +64,10 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		internal readonly Type type;
+		internal readonly Type[] types;
 
-		public RequireComponent(Type requiredComponent) { type = requiredComponent; }
+		public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

@@ -22,7 +22,7 @@ namespace UnityEngine
 		static readonly List<Task> requests = new List<Task>();
 		static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
 		static int building;
-		static string sceneToLoad;
+		static readonly List<(string, bool)> scenesToLoad = new List<(string, bool)>();
 
 		internal static int Frame;
 		internal static float Time;
@@ -41,7 +41,7 @@ namespace UnityEngine
 			pendingAwake.Clear();
 			requests.Clear();
 			building = 0;
-			sceneToLoad = null;
+			scenesToLoad.Clear();
 			Frame = 0;
 			Time = 0f;
 			BuildingAsset = false;
@@ -168,13 +168,13 @@ namespace UnityEngine
 			obj.destroyed = true;
 		}
 
-		internal static void LoadLevel(string name)
+		internal static void LoadLevel(string name, bool additive)
 		{
-			sceneToLoad = name;
+			scenesToLoad.Add((name, additive));
 		}
 
 		// Builds a scene now: the table's builder runs inside Build so Awake comes once all is made.
-		static void LoadNow(string name)
+		static void LoadNow(string name, bool additive)
 		{
 			Action build = SceneTable(name);
 			if (build == null)
@@ -182,18 +182,21 @@ namespace UnityEngine
 				Console.WriteLine("[Player] scene \"" + name + "\" is not in the scene table yet; staying in \"" + LoadedLevelName + "\"");
 				return;
 			}
-			Console.WriteLine("[Player] loading scene \"" + name + "\"");
-			foreach (GameObject root in Roots().ToArray())
+			Console.WriteLine("[Player] loading scene \"" + name + "\"" + (additive ? " (additive)" : ""));
+			if (!additive)
 			{
-				if (!root.keepOnLoad) DestroyNow(root);
+				foreach (GameObject root in Roots().ToArray())
+				{
+					if (!root.keepOnLoad) DestroyNow(root);
+				}
+				LoadedLevelName = name;
 			}
-			LoadedLevelName = name;
 			Build(build);
 		}
 
 		internal static void LoadFirst(string name)
 		{
-			LoadNow(name);
+			LoadNow(name, false);
 		}
 
 		internal static void Step()
@@ -229,11 +232,11 @@ namespace UnityEngine
 				toDestroy.RemoveAt(0);
 				DestroyNow(obj);
 			}
-			if (sceneToLoad != null)
+			while (scenesToLoad.Count > 0)
 			{
-				string name = sceneToLoad;
-				sceneToLoad = null;
-				LoadNow(name);
+				var (name, additive) = scenesToLoad[0];
+				scenesToLoad.RemoveAt(0);
+				LoadNow(name, additive);
 			}
 		}
 

@@ -57,7 +57,10 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				if (req.type != null && GetComponentInternal(req.type) == null) AddComponentInternal(req.type);
+				foreach (Type t in req.types)
+				{
+					if (GetComponentInternal(t) == null) AddComponentInternal(t);
+				}
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;

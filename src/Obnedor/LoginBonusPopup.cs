@@ -1,0 +1,52 @@
+using UnityEngine;
+
+namespace Obnedor
+{
+	/// <summary>
+	/// ログインボーナスポップアップ。 Shows today's items and the face-down tiles; once they are
+	/// shown (FinishShowArray) they flip open (FinishOpenArray) and can be picked; after the picked
+	/// tile's animation (FinishSelectHaiAnimation) the hit item is marked, the status is reloaded and
+	/// a consecutive-days bonus, if any, follows.
+	/// </summary>
+	public class LoginBonusPopup : SimplePopup
+	{
+		[SerializeField] private ToDayItemView toDayItemView;
+		[SerializeField] private LoginBonusArray haiArray;
+
+		private MainLoginBonus mainLoginBonus;
+
+		public MainLoginBonus MainLoginBonus
+		{
+			get { return mainLoginBonus; }
+			set
+			{
+				mainLoginBonus = value;
+				toDayItemView.UpdateView(value);
+				haiArray.UpdateView(value);
+				haiArray.SetEnable(false);
+				toDayItemView.Open();
+			}
+		}
+
+		public void FinishShowArray()
+		{
+			haiArray.OpenArray();
+		}
+
+		public void FinishOpenArray()
+		{
+			haiArray.SetEnable(true);
+		}
+
+		public void FinishSelectHaiAnimation()
+		{
+			toDayItemView.ShowHitIcon();
+			CommunicationUtil.CallGetMainStatus(() => {
+				if (mainLoginBonus.ContinueItemNum > 0) {
+					ContinueLoginBonusPopup popup = PopupUtil.CreatePopup<ContinueLoginBonusPopup>();
+					popup.MainLoginBonus = mainLoginBonus;
+				}
+			});
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Obnedor
+{
+	/// <summary>
+	/// 通常ステージのクリアポップアップ
+	/// </summary>
+	public class NormalStageClearPopup : StageClearPopup
+	{
+	}
+}

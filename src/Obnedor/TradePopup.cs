@@ -1,0 +1,6 @@
+namespace Obnedor
+{
+	public class TradePopup : SimplePopup
+	{
+	}
+}

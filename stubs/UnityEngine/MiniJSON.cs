@@ -1,0 +1,110 @@
+// Stand-in for MiniJSON, handing on to System.Text.Json: Deserialize gives Dictionary<string,object>,
+// List<object>, long, double, string, bool or null (null for text that is not JSON); Serialize writes
+// them back.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+
+namespace MiniJSON
+{
+	public static class Json
+	{
+		public static object Deserialize(string json)
+		{
+			if (json == null) return null;
+			try
+			{
+				using (JsonDocument doc = JsonDocument.Parse(json))
+				{
+					return Read(doc.RootElement);
+				}
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
+		}
+
+		static object Read(JsonElement e)
+		{
+			switch (e.ValueKind)
+			{
+				case JsonValueKind.Object:
+					var dict = new Dictionary<string, object>();
+					foreach (JsonProperty p in e.EnumerateObject()) dict[p.Name] = Read(p.Value);
+					return dict;
+				case JsonValueKind.Array:
+					var list = new List<object>();
+					foreach (JsonElement item in e.EnumerateArray()) list.Add(Read(item));
+					return list;
+				case JsonValueKind.String:
+					return e.GetString();
+				case JsonValueKind.Number:
+					return e.TryGetInt64(out long l) ? (object)l : e.GetDouble();
+				case JsonValueKind.True:
+					return true;
+				case JsonValueKind.False:
+					return false;
+				default:
+					return null;
+			}
+		}
+
+		public static string Serialize(object obj)
+		{
+			var stream = new MemoryStream();
+			using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
+			{
+				Write(writer, obj);
+			}
+			return Encoding.UTF8.GetString(stream.ToArray());
+		}
+
+		static void Write(Utf8JsonWriter w, object value)
+		{
+			switch (value)
+			{
+				case null:
+					w.WriteNullValue();
+					break;
+				case string s:
+					w.WriteStringValue(s);
+					break;
+				case bool b:
+					w.WriteBooleanValue(b);
+					break;
+				case IDictionary dict:
+					w.WriteStartObject();
+					foreach (DictionaryEntry entry in dict)
+					{
+						w.WritePropertyName(entry.Key.ToString());
+						Write(w, entry.Value);
+					}
+					w.WriteEndObject();
+					break;
+				case IList list:
+					w.WriteStartArray();
+					foreach (object item in list) Write(w, item);
+					w.WriteEndArray();
+					break;
+				case float f:
+					w.WriteRawValue(f.ToString("R", CultureInfo.InvariantCulture));
+					break;
+				case double d:
+					w.WriteRawValue(d.ToString("R", CultureInfo.InvariantCulture));
+					break;
+				case sbyte _: case byte _: case short _: case ushort _: case int _: case uint _: case long _: case ulong _: case decimal _:
+					w.WriteRawValue(Convert.ToString(value, CultureInfo.InvariantCulture));
+					break;
+				default:
+					w.WriteStringValue(value.ToString());
+					break;
+			}
+		}
+	}
+}
