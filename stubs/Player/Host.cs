@@ -25,11 +25,40 @@ namespace Player
 			return () =>
 			{
 				var root = new GameObject(name, scene.Components);
+				foreach (SceneTable.Child child in scene.Children) Make(root, child);
 				foreach (Component c in root.components.ToArray())
 				{
 					Serialized.Fill(c, root, scene.Lengths, new HashSet<Type> { c.GetType() });
 				}
 			};
+		}
+
+		static void Make(GameObject root, SceneTable.Child child)
+		{
+			Transform parent = root.transform;
+			foreach (string part in child.Path.Split('/'))
+			{
+				Transform next = parent.FindChild(part);
+				if (next == null)
+				{
+					next = new GameObject(part).transform;
+					next.SetParentInternal(parent);
+				}
+				parent = next;
+			}
+			GameObject go = parent.gameObject;
+			foreach (Type type in child.Components)
+			{
+				Serialized.Fill(go.AddComponentInternal(type), go, null, new HashSet<Type> { type });
+			}
+			UITweener tween = go.GetComponent<UITweener>();
+			if (tween != null)
+			{
+				tween.duration = child.Tween;
+				tween.enabled = child.Enabled;
+				if (child.OnFinished != null) EventDelegate.Add(tween.onFinished, () => root.SendMessage(child.OnFinished, null, SendMessageOptions.RequireReceiver));
+			}
+			go.activeSelf = child.Active;
 		}
 
 		public static string Scene { get { return Engine.LoadedLevelName; } }
@@ -40,7 +69,8 @@ namespace Player
 			for (int i = 0; i < frames; i++) Engine.Step();
 		}
 
-		// An object by its hierarchy path: the root's name, then the children's names, slash-separated.
+		// An object by its hierarchy path (the root's name, then the children's, slash-separated), or
+		// by a bare name anywhere, the newest first.
 		public static GameObject Find(string path)
 		{
 			string[] parts = path.Trim('/').Split('/', 2);
@@ -50,7 +80,8 @@ namespace Player
 				Transform found = parts.Length == 1 ? root.transform : root.transform.FindChild(parts[1]);
 				if (found != null) return found.gameObject;
 			}
-			return null;
+			if (parts.Length > 1) return null;
+			return Engine.SceneObjects().Reverse().FirstOrDefault(go => go.name == path && go.activeInHierarchy);
 		}
 
 		static GameObject Target(string path)
@@ -63,7 +94,7 @@ namespace Player
 		// A tap as NGUI delivers it: OnPress(true), then a frame later OnPress(false) and OnClick.
 		public static void Click(string path)
 		{
-			GameObject go = Target(path);
+			GameObject go = path == null ? UICamera.fallThrough : Target(path);
 			if (go == null) return;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			Engine.Step();
@@ -102,6 +133,10 @@ namespace Player
 			sb.Append(new string(' ', depth * 2)).Append(go.name);
 			string[] parts = go.components.Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToArray();
 			if (parts.Length > 0) sb.Append(" [").Append(string.Join(", ", parts)).Append(']');
+			foreach (UIWidget w in go.GetComponents<UIWidget>())
+			{
+				if (w.Shown != null) sb.Append(' ').Append(w.Shown);
+			}
 			sb.AppendLine();
 			foreach (Transform child in go.transform.children) Dump(child.gameObject, depth + 1, sb);
 		}
@@ -116,8 +151,8 @@ namespace Player
 				case "wait":
 					Wait(words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
 					break;
-				case "click" when words.Length > 1:
-					Click(words[1]);
+				case "click":
+					Click(words.Length > 1 ? words[1] : null);
 					break;
 				case "send" when words.Length > 2:
 					string[] rest = words[2].Split(' ', 2);
@@ -135,7 +170,7 @@ namespace Player
 				case "quit":
 					return false;
 				default:
-					Console.WriteLine("[Player] commands: wait <seconds>, click <path>, send <path> <Method> [arg], pause, resume, dump [path], quit");
+					Console.WriteLine("[Player] commands: wait <seconds>, click [path], send <path> <Method> [arg], pause, resume, dump [path], quit");
 					break;
 			}
 			return true;

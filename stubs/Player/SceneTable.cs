@@ -1,8 +1,10 @@
 // The Player's scene table: each scene name the game loads, with the components on the scene's root
-// object and the array lengths the scene would hold. A scene not listed here is reported and the run
-// stays where it is.
+// object, the children the scene file would hold (their components, whether they start active, and
+// the tweens whose end a scene's animation reports by message), and the array lengths. A scene not
+// listed here is reported and the run stays where it is.
 using System;
 using System.Collections.Generic;
+using Obnedor;
 
 namespace Player
 {
@@ -13,12 +15,39 @@ namespace Player
 		internal sealed class Scene
 		{
 			internal Type[] Components;
+			internal Child[] Children = new Child[0];
 			internal Dictionary<string, int> Lengths = new Dictionary<string, int>();
+
+			internal Scene(params Type[] components) { Components = components; }
+		}
+
+		// A child of the root (a slash-separated path) with its components. A tween child plays
+		// for Tween seconds when enabled, then sends OnFinished to the root.
+		internal sealed class Child
+		{
+			internal string Path;
+			internal Type[] Components;
+			internal bool Active = true;
+			internal bool Enabled = true;
+			internal float Tween;
+			internal string OnFinished;
+
+			internal Child(string path, params Type[] components) { Path = path; Components = components; }
 		}
 
 		internal static readonly Dictionary<string, Scene> Scenes = new Dictionary<string, Scene>
 		{
-			{ "TheFirstDownload", new Scene { Components = new[] { typeof(TheFirstDownload) } } },
+			{ "TheFirstDownload", new Scene(typeof(TheFirstDownload)) },
+			{ "Logo", new Scene(typeof(LogoSceneManager))
+				{
+					Children = new[]
+					{
+						new Child("logoTween", typeof(UISprite), typeof(TweenAlpha)) { Enabled = false, Tween = 2f, OnFinished = "OnFinishLogoAnimation" },
+						new Child("trademark", typeof(TrademarkView), typeof(TweenAlpha)) { Active = false, Tween = 2f, OnFinished = "OnFinishTrademarkAnimation" },
+						new Child("skipLabel", typeof(UILabel)) { Active = false },
+					},
+				}
+			},
 		};
 	}
 }

@@ -34,6 +34,12 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			// What a script still holds from the last run is gone, as with a new process.
+			foreach (GameObject go in objects)
+			{
+				foreach (Component c in go.components) c.destroyed = true;
+				go.destroyed = true;
+			}
 			objects.Clear();
 			behaviours.Clear();
 			coroutines.Clear();

@@ -77,6 +77,17 @@ namespace UnityEngine
 
 		static object Make(Type t, string name, GameObject owner, HashSet<Type> ancestors)
 		{
+			// A child the scene table or the prefab description already made under that name.
+			Transform made = owner.transform.FindChild(name);
+			if (made != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+			{
+				if (t == typeof(GameObject)) return made.gameObject;
+				Component existing = made.gameObject.GetComponentInternal(t);
+				if (existing != null || t.IsAbstract) return existing;
+				existing = made.gameObject.AddComponentInternal(t);
+				Fill(existing, made.gameObject, null, new HashSet<Type>(ancestors) { t });
+				return existing;
+			}
 			if (t == typeof(GameObject))
 			{
 				var child = new GameObject(name);
@@ -134,11 +145,11 @@ namespace UnityEngine
 				Engine.Build(() =>
 				{
 					root = CopyObjects(original, null, map, pairs);
+					root.name = original.name + "(Clone)";
 					foreach (var (from, to) in pairs) CopyFields(from, to, map);
 				});
 			}
 			finally { Engine.BuildingAsset = wasAsset; }
-			root.name = original.name + "(Clone)";
 			return root;
 		}
 

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -10,28 +9,16 @@ namespace Shanghai.Tests
 	public class BootTests
 	{
 		[Fact]
-		public void BootStoresTheObbFlagAndAsksForTheLogoScene()
+		public void BootStoresTheObbFlagAndLoadsTheLogoScene()
 		{
-			string data = Path.Combine(Path.GetTempPath(), "shanghai-" + Guid.NewGuid());
-			Environment.SetEnvironmentVariable("SHANGHAI_DATA", data);
-			var log = new StringWriter();
-			TextWriter stdout = Console.Out;
-			Console.SetOut(log);
-			try
-			{
-				Player.Host.Start();
-				Assert.Equal(0, PlayerPrefs.GetInt("isFinishOBBLoad"));
-				Player.Host.Wait(0.1f);
-			}
-			finally
-			{
-				Console.SetOut(stdout);
-			}
+			Runtime.Boot(null);
+			Assert.Equal(0, PlayerPrefs.GetInt("isFinishOBBLoad"));
+			Player.Host.Wait(0.1f);
 
 			Assert.Equal(1, PlayerPrefs.GetInt("isFinishOBBLoad"));
-			Assert.Contains("\"isFinishOBBLoad\":1", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
-			Assert.Contains("LoadLevel(\"Logo\")", log.ToString());
-			Assert.Contains("TheFirstDownload [TheFirstDownload]", Player.Host.Dump());
+			Assert.Contains("\"isFinishOBBLoad\":1", File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json")));
+			Assert.Contains("LoadLevel(\"Logo\")", Runtime.Log.ToString());
+			Assert.Equal("Logo", Player.Host.Scene);
 		}
 	}
 }

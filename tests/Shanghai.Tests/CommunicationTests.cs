@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using Obnedor;
+using Server;
+using Xunit;
+
+namespace Shanghai.Tests
+{
+	// J45: requests go through CommunicationUtil to the server stand-in and come back parsed, or
+	// with the game's own error type.
+	public class CommunicationTests
+	{
+		static MFRequestData MainStatus(Dictionary<string, object> set = null)
+		{
+			MFRequestData answer = null;
+			CommonManager.GetInstance();
+			CommunicationUtil.MainStatus(result => answer = result, set == null ? null : CommunicationUtil.CreateParam(set));
+			for (int i = 0; i < 300 && answer == null; i++) Player.Host.Wait(0.1f);
+			return answer;
+		}
+
+		[Fact]
+		public void MainStatusIsParsedAndASetChangesTheServersPlayer()
+		{
+			GameServer server = Runtime.StartServer();
+			server.Player.Crystal = 7;
+			server.Player.MaxStage = 3;
+			Runtime.Boot(SceneTable(), withServer: true);
+
+			var status = new MainStatus(MainStatus());
+			Assert.Equal(7, status.Crystal);
+			Assert.Equal(3, status.MaxStage);
+			Assert.Equal(5, status.Heart);
+
+			status = new MainStatus(MainStatus(new Dictionary<string, object> { { "heart_payment", 1 } }));
+			Assert.Equal(4, status.Heart);
+			Assert.Equal(4, server.Player.Heart);
+			Assert.True(status.NextHeartRemainingTime > 0);
+		}
+
+		[Fact]
+		public void FailuresComeBackAsTheGamesErrorTypes()
+		{
+			Runtime.Boot(SceneTable());
+			MFRequestData result = MainStatus();
+			Assert.Equal(MFRequestErrorType.NotConnect, result.errorType);
+			Assert.Throws<ArgumentException>(() => new MainStatus(result));
+
+			GameServer server = Runtime.StartServer();
+			Runtime.Boot(SceneTable(), withServer: true);
+			server.Player.Heart = 0;
+			result = MainStatus(new Dictionary<string, object> { { "heart_payment", 1 } });
+			Assert.Equal(MFRequestErrorType.Non, result.errorType);
+			Assert.Equal("4101", result.responseCode.Code);
+			Assert.Equal("not enough stamina", result.errorMessage);
+			Assert.Throws<ArgumentException>(() => new MainStatus(result));
+
+			server.MinAppVersion = new Version(2, 0);
+			Assert.Equal(MFRequestErrorType.AppVersion, MainStatus().errorType);
+
+			server.MaintenanceMessage = "back at 15:00";
+			result = MainStatus();
+			Assert.Equal(MFRequestErrorType.Maintenance, result.errorType);
+			Assert.Equal("back at 15:00", result.errorMessage);
+		}
+
+		// The boot scene, with the common manager that owns the connection: the requests here are
+		// the test's own.
+		static string SceneTable() { return "TheFirstDownload"; }
+	}
+}

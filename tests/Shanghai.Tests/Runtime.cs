@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Server;
+
+namespace Shanghai.Tests
+{
+	// A fresh run of the game as a new process would have it: its own data folder, the game's static
+	// state at its start, the log captured, and the Player's runtime on a scene; with a server
+	// stand-in on a free loopback port when one is asked for.
+	static class Runtime
+	{
+		internal static StringWriter Log;
+		static GameServer running;
+
+		internal static int Port;
+
+		internal static GameServer StartServer(bool samePort = false)
+		{
+			running?.Stop();
+			int port = Port;
+			if (!samePort)
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				Port = port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
+			running = new GameServer();
+			running.Start(port);
+			Environment.SetEnvironmentVariable("SHANGHAI_SERVER", "http://127.0.0.1:" + port + "/nsh");
+			return running;
+		}
+
+		internal static void StopServer()
+		{
+			running?.Stop();
+			running = null;
+		}
+
+		internal static void Boot(string scene, bool withServer = false)
+		{
+			if (!withServer)
+			{
+				StopServer();
+				Environment.SetEnvironmentVariable("SHANGHAI_SERVER", null);
+			}
+			Environment.SetEnvironmentVariable("SHANGHAI_DATA", Path.Combine(Path.GetTempPath(), "shanghai-" + Guid.NewGuid()));
+			Fresh(typeof(MFRequest), "_BaseURL", "");
+			Fresh(typeof(MFRequest), "_BaseURLGetInterval", 0f);
+			Fresh(typeof(MFRequest), "isNetworkInitialized", false);
+			Fresh(typeof(Obnedor.OptionManager), "instance", null);
+			Fresh(typeof(Obnedor.CommunicationUtil), "isFinishedCommunication", true);
+			Log = new StringWriter();
+			Console.SetOut(Log);
+			Player.Host.Start(scene);
+		}
+
+		static void Fresh(Type type, string field, object value)
+		{
+			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+		}
+	}
+}
