@@ -533,6 +533,8 @@ namespace Obnedor
 
                 (result) =>
                 {
+                    Indicator.Stop();
+
                     try
                     {
                         var mainStatus = new MainStatus( result );
@@ -542,11 +544,8 @@ namespace Obnedor
                     {
                         PopupUtil.CommunicationError( result, true,
                             () => SendMainStatus( maxStage, callback ) );
+                        return;
                     }
-
-                    // The indicator stops and the callback runs even when parsing fails and a
-                    // retry popup is shown, so the callback can fire more than once.
-                    Indicator.Stop();
 
                     if( callback != null )
                     {

@@ -210,15 +210,13 @@ namespace Obnedor
             }, "set", CommunicationUtil.CreateParam(param));
         }
 
-        private IEnumerator SendStageInfo(int start, int end, Action callback)
+        private IEnumerator SendStageInfo(int start, int end, Action callback, int addExp = 0, int addCrystalPiece = 0)
         {
             Indicator.Show();
 
             SaveData saveData = new SaveData();
             DataManager dataMng = UserDataUtil.GetDataManager();
             ShanghaiStatus ss = UserDataUtil.GetShanghaiStatus();
-            int addExp = 0;
-            int addCrystalPiece = 0;
 
             dataMng.SetStage(SELECTED_AREA.MOUSE);
             for (int i = start; i <= end; i++)
@@ -249,7 +247,7 @@ namespace Obnedor
                     {
                         PopupUtil.CommunicationError(result, true, () =>
                         {
-                            StartCoroutine(SendStageInfo(i, end, callback));
+                            StartCoroutine(SendStageInfo(i, end, callback, addExp, addCrystalPiece));
                         });
                         Indicator.Stop();
                     }
@@ -263,7 +261,7 @@ namespace Obnedor
                 PlayerPrefsManager.SetClearedArea(true);
             }
             dataMng.SetStage(ss.CurrentArea);
-            SendMainStatus(end - start + 1, addExp, callback);
+            SendMainStatus(addCrystalPiece, addExp, callback);
         }
 
         private void SendMainStatus(int addCrystalPiece, int addExp, Action callback)

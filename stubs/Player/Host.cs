@@ -26,9 +26,13 @@ namespace Player
 			{
 				var root = new GameObject(name, scene.Components);
 				foreach (SceneTable.Child child in scene.Children) Make(root, child);
-				foreach (Component c in root.components.ToArray())
+				// Once every object is there, the references the scene file would hold.
+				foreach (GameObject go in new[] { root }.Concat(scene.Children.Select(c => root.transform.FindChild(c.Path).gameObject)))
 				{
-					Serialized.Fill(c, root, scene.Lengths, new HashSet<Type> { c.GetType() });
+					foreach (Component c in go.components.ToArray())
+					{
+						Serialized.Fill(c, go, go == root ? scene.Lengths : null, new HashSet<Type> { c.GetType() });
+					}
 				}
 			};
 		}
@@ -47,16 +51,21 @@ namespace Player
 				parent = next;
 			}
 			GameObject go = parent.gameObject;
-			foreach (Type type in child.Components)
-			{
-				Serialized.Fill(go.AddComponentInternal(type), go, null, new HashSet<Type> { type });
-			}
+			foreach (Type type in child.Components) go.AddComponentInternal(type);
 			UITweener tween = go.GetComponent<UITweener>();
 			if (tween != null)
 			{
 				tween.duration = child.Tween;
 				tween.enabled = child.Enabled;
-				if (child.OnFinished != null) EventDelegate.Add(tween.onFinished, () => root.SendMessage(child.OnFinished, null, SendMessageOptions.RequireReceiver));
+				foreach (string call in (child.OnFinished ?? "").Split(", ", StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] to = call.Split(':');
+					EventDelegate.Add(tween.onFinished, () =>
+					{
+						GameObject target = to.Length == 1 ? root : root.transform.FindChild(to[0])?.gameObject;
+						if (target) target.SendMessage(to[^1], null, SendMessageOptions.RequireReceiver);
+					});
+				}
 			}
 			go.activeSelf = child.Active;
 		}

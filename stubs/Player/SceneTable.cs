@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using Obnedor;
+using UnityEngine;
 
 namespace Player
 {
@@ -22,7 +23,8 @@ namespace Player
 		}
 
 		// A child of the root (a slash-separated path) with its components. A tween child plays
-		// for Tween seconds when enabled, then sends OnFinished to the root.
+		// for Tween seconds when enabled, then sends the OnFinished messages, each "Method" to the
+		// root or "child/path:Method" to a child, separated by ", ".
 		internal sealed class Child
 		{
 			internal string Path;
@@ -45,6 +47,24 @@ namespace Player
 						new Child("logoTween", typeof(UISprite), typeof(TweenAlpha)) { Enabled = false, Tween = 2f, OnFinished = "OnFinishLogoAnimation" },
 						new Child("trademark", typeof(TrademarkView), typeof(TweenAlpha)) { Active = false, Tween = 2f, OnFinished = "OnFinishTrademarkAnimation" },
 						new Child("skipLabel", typeof(UILabel)) { Active = false },
+					},
+				}
+			},
+			{ "Title", new Scene(typeof(TitleSceneManager))
+				{
+					Children = new[]
+					{
+						new Child("titleAnimationController", typeof(TitleAnimationController)),
+						new Child("titleAnimationController/startDirecting", typeof(TitleStartDirecting), typeof(BoxCollider), typeof(TweenAlpha)) { Tween = 3f, OnFinished = "titleAnimationController:OffAnimationSkip, FinishDirection" },
+						new Child("titleAnimationController/startDirecting/Background", typeof(UITexture), typeof(TweenAlpha)) { Tween = 1f, OnFinished = "titleAnimationController/startDirecting:HideBackgrond" },
+						new Child("titleAnimationController/companyLogo", typeof(UISprite), typeof(TweenPosition), typeof(TweenAlpha)),
+						new Child("titleAnimationController/copyrightLogo", typeof(UISprite), typeof(TweenPosition), typeof(TweenAlpha)),
+						new Child("titleBackground", typeof(TitleBackground)),
+						new Child("tapToStart", typeof(UISprite), typeof(TitleStartTweener)),
+						new Child("touchBlocker", typeof(TouchBlocker)) { Active = false },
+						new Child("buttonViewAndroid") { Active = false },
+						new Child("buttonViewIOS") { Active = false },
+						new Child("titleButtons", typeof(TitleButtons)),
 					},
 				}
 			},

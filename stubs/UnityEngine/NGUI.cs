@@ -137,6 +137,9 @@ public class UIToggle : UIWidgetContainer
 public class UIInput : MonoBehaviour
 {
 	public string value { get; set; } = "";
+
+	// Typed text, as NGUI delivers it to the selected input.
+	void OnInput(string text) { value += text; }
 }
 
 public class UIScrollView : MonoBehaviour

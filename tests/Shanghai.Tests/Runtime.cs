@@ -58,6 +58,19 @@ namespace Shanghai.Tests
 			Player.Host.Start(scene);
 		}
 
+		// Runs frames until the condition holds, for at most the given simulated seconds.
+		internal static bool WaitFor(Func<bool> condition, float seconds = 10f)
+		{
+			for (float t = 0; t < seconds && !condition(); t += 0.1f) Player.Host.Wait(0.1f);
+			return condition();
+		}
+
+		// The path of the popup of that class open under the popup root.
+		internal static string Popup(string name)
+		{
+			return "CommonManager/popupRoot/" + name + "(Clone)";
+		}
+
 		static void Fresh(Type type, string field, object value)
 		{
 			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);

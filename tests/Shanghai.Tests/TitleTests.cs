@@ -1,0 +1,103 @@
+using System.IO;
+using Obnedor;
+using Server;
+using UnityEngine;
+using Xunit;
+
+namespace Shanghai.Tests
+{
+	// J4, J28, J38, J42 on the Title scene, reached from Logo as the game reaches it.
+	public class TitleTests
+	{
+		static GameServer ToTitle(System.Action<GameServer> setUp = null, System.Action beforeLogo = null)
+		{
+			GameServer server = Runtime.StartServer();
+			server.Player.InitFlg = 0;
+			setUp?.Invoke(server);
+			Runtime.Boot("Logo", withServer: true);
+			beforeLogo?.Invoke();
+			Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "Title", 15f));
+			Player.Host.Wait(4f);
+			return server;
+		}
+
+		static string Log { get { return Runtime.Log.ToString(); } }
+
+		[Fact]
+		public void ATapGoesToTheMapToBundleLoadingOrToTheContinuePrompt()
+		{
+			ToTitle();
+			Player.Host.Send("Title", "OnClickDisplay", null);
+			Player.Host.Wait(1f);
+			Assert.Contains("LoadLevel(\"StageSelectVer2\")", Log);
+
+			ToTitle(server => server.Player.MaxStage = 25);
+			Player.Host.Send("Title", "OnClickDisplay", null);
+			Player.Host.Wait(1f);
+			Assert.Contains("LoadLevel(\"LoadAssetBundle\")", Log);
+			Assert.Equal("StageSelectVer2", CommonManager.GetInstance().nextSceneParm[NextSceneParamKey.NextScene]);
+
+			ToTitle(null, () => UserDataUtil.GetDataManager().writeBytesFromText(
+				Application.persistentDataPath + "/continue.dat", "{\"stage_num\":1}"));
+			Player.Host.Send("Title", "OnClickDisplay", null);
+			Player.Host.Wait(1f);
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("ConfirmRestartGamePopup")));
+			Assert.DoesNotContain("LoadLevel(\"StageSelectVer2\")", Log);
+		}
+
+		[Fact]
+		public void PromptsFollowTheFlags()
+		{
+			ToTitle(server => server.Player.NewList = 1);
+			Assert.Contains("popup_new_present_title", Player.Host.Dump("CommonManager/popupRoot"));
+
+			ToTitle(null, () => PlayerPrefsManager.SetPushHelpFlg(true));
+			string screen = Player.Host.Dump("CommonManager/popupRoot");
+			Assert.Contains("popup_push_help_title", screen);
+			Assert.False(PlayerPrefsManager.IsPushHelp());
+
+			ToTitle(null, () => PlayerPrefsManager.SetExecuteHandoverCode("AB12CD34"));
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("HandOveringPopup")));
+
+			Player.Host.Send("Title", "OnClickExitButton", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Runtime.Popup("SimpleTwoButtonPopup"), "OnClickLeftButton", null);
+			Player.Host.Wait(0.5f);
+			Assert.Contains("Application.Quit", Log);
+		}
+
+		[Fact]
+		public void TheNewsShowsOnTheMarquee()
+		{
+			ToTitle(server => server.Player.News[0]["message"] = "Stage 106 is open");
+			Assert.Contains("Stage 106 is open", Player.Host.Dump("Title/titleAnimationController/marqueeLabel"));
+		}
+
+		[Fact]
+		public void TheInquiryCodeIsFetchedOnceForTheHelpPage()
+		{
+			ToTitle(server => server.Player.Member = 42);
+			Player.Host.Send("titleButtons", "OnClickInquiryButton", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send("titleButtons", "OnClickInquiryButton", null);
+			Player.Host.Wait(0.5f);
+
+			Assert.Contains("OpenURL http://www.puzzle-app.example/nsh/userguide/top.php?support_usercode=U0000042", Log);
+			Assert.Equal(1, Log.Split("f=user_inquirycode").Length - 1);
+		}
+
+		[Fact]
+		public void TheDebugToolAddsCrystalsOnTheServer()
+		{
+			GameServer server = ToTitle(s => s.Player.Crystal = 2);
+			Player.Host.Send("titleButtons", "OnClickDebugToolButton", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send("addCrystalInput", "OnInput", "10");
+			Player.Host.Send(Runtime.Popup("DebugToolPopup"), "OnClickAddCrystalButton", null);
+			Player.Host.Wait(0.5f);
+
+			Assert.Equal(12, server.Player.Crystal);
+			Assert.Equal(12, UserDataUtil.GetShanghaiStatus().CrystalCnt);
+		}
+	}
+}
