@@ -6,7 +6,7 @@ namespace Obnedor
 	/// ログインボーナスポップアップ。 Shows today's items and the face-down tiles; once they are
 	/// shown (FinishShowArray) they flip open (FinishOpenArray) and can be picked; after the picked
 	/// tile's animation (FinishSelectHaiAnimation) the hit item is marked, the status is reloaded and
-	/// a consecutive-days bonus, if any, follows.
+	/// shown on the map, and a consecutive-days bonus, if any, follows.
 	/// </summary>
 	public class LoginBonusPopup : SimplePopup
 	{
@@ -42,6 +42,7 @@ namespace Obnedor
 		{
 			toDayItemView.ShowHitIcon();
 			CommunicationUtil.CallGetMainStatus(() => {
+				ObnedorTools.FindObject<StageSelectVer2SceneManager>().UpdateStatusView();
 				if (mainLoginBonus.ContinueItemNum > 0) {
 					ContinueLoginBonusPopup popup = PopupUtil.CreatePopup<ContinueLoginBonusPopup>();
 					popup.MainLoginBonus = mainLoginBonus;

@@ -37,6 +37,13 @@ namespace Player
 			internal Child(string path, params Type[] components) { Path = path; Components = components; }
 		}
 
+		static Child[] Icons()
+		{
+			var icons = new Child[12];
+			for (int i = 0; i < icons.Length; i++) icons[i] = new Child("AreaIcon[" + i + "]", typeof(AreaIconCotrol), typeof(UIButtonScale2));
+			return icons;
+		}
+
 		internal static readonly Dictionary<string, Scene> Scenes = new Dictionary<string, Scene>
 		{
 			{ "TheFirstDownload", new Scene(typeof(TheFirstDownload)) },
@@ -66,6 +73,39 @@ namespace Player
 						new Child("buttonViewIOS") { Active = false },
 						new Child("titleButtons", typeof(TitleButtons)),
 					},
+				}
+			},
+			{ "StageSelectVer2", new Scene(typeof(StageSelectVer2SceneManager), typeof(TutorialStageSelect), typeof(TutorialCleared), typeof(TutorialFinish))
+				{
+					Children = new[]
+					{
+						new Child("targetPanel", typeof(ClearStageSphereDirection)),
+						new Child("constellationRoots[0]", typeof(UISprite), typeof(TweenAlpha)) { Enabled = false },
+						new Child("constellationRoots[1]", typeof(UISprite), typeof(TweenAlpha)) { Enabled = false },
+						new Child("constellationRoots[2]", typeof(UISprite), typeof(TweenAlpha)) { Enabled = false },
+						new Child("constellationRoots[3]", typeof(UISprite), typeof(TweenAlpha)) { Enabled = false },
+						new Child("constellationRoots[4]", typeof(UISprite), typeof(TweenAlpha)) { Enabled = false },
+						new Child("bhPanel"),
+						new Child("bhAnimation") { Active = false },
+						new Child("loadingDisplay") { Active = false },
+						new Child("areaArrow") { Active = false },
+						new Child("touchBlocker") { Active = false },
+						new Child("goTouchHere") { Active = false },
+						new Child("goTouchHere/Arrow", typeof(UISprite)),
+						new Child("goTouchHere/Touch", typeof(UISprite)),
+						new Child("statusView", typeof(StageSelectStatusView)),
+						new Child("statusView/areaNameViewJp", typeof(AreaNameView)) { Active = false },
+						new Child("statusView/areaNameViewUs", typeof(AreaNameView)) { Active = false },
+						new Child("statusView/crystalView/CristalFrame", typeof(UISprite)),
+						new Child("statusView/crystalPieceView/CristalFrame", typeof(UISprite)),
+					},
+					Lengths = { { "constellationRoots", 5 } },
+				}
+			},
+			{ "AreaSelect", new Scene(typeof(AreaSelectSceneManager), typeof(TutorialAreaSelect))
+				{
+					Children = Icons(),
+					Lengths = { { "AreaIcon", 12 } },
 				}
 			},
 		};

@@ -22,7 +22,6 @@ namespace Server
 		public int MaxStage;
 		public int InitFlg = 1;
 		public int UsePiece;
-		public int LoginBonus;
 		public int NewList;
 		public int PurchasedStagePacks;
 		public string InviteCode = "LOCAL001";
@@ -30,6 +29,14 @@ namespace Server
 		public int Invitee;
 		public Func<DateTime> Clock = () => DateTime.Now;
 		DateTime heartSince;
+		// The last day a login bonus was drawn, and how many days in a row up to it.
+		public DateTime BonusDay;
+		public int BonusDays;
+
+		// The day's draw: item (100 crystals, 101 crystal pieces), count, and mode 1 for the big ones.
+		static readonly int[][] BonusItems = { new[] { 101, 10, 0 }, new[] { 100, 1, 0 }, new[] { 101, 20, 0 }, new[] { 100, 3, 1 }, new[] { 101, 50, 1 } };
+		const int ContinueEvery = 5;
+		const int ContinuePieces = 30;
 
 		// area -> the records of stages 1..k: score, freeplay, purchased
 		public readonly Dictionary<int, List<int[]>> Stages = new Dictionary<int, List<int[]>>();
@@ -64,6 +71,8 @@ namespace Server
 					return new Dictionary<string, object> { ["stageno"] = PurchasedStagePacks };
 				case "main_news":
 					return Keyed(News);
+				case "main_loginbonus":
+					return DrawLoginBonus();
 				case "user_inquirycode":
 					return new Dictionary<string, object> { ["inquirycode"] = string.Format("U{0:D7}", Member) };
 				default:
@@ -173,10 +182,39 @@ namespace Server
 				["max_stage"] = MaxStage,
 				["new_list"] = NewList,
 				["init_flg"] = InitFlg,
-				["loginbonus"] = LoginBonus,
+				["loginbonus"] = BonusDay == Clock().Date ? 0 : 1,
 				["usepiece"] = UsePiece,
 				["gain_daily_wing"] = 0,
 			};
+		}
+
+		// ---- main_loginbonus: once a day, one item drawn and given; every fifth day in a row more ----
+
+		object DrawLoginBonus()
+		{
+			DateTime today = Clock().Date;
+			if (BonusDay == today) throw new Refused("4150", "already received today");
+			BonusDays = BonusDay == today.AddDays(-1) ? BonusDays + 1 : 1;
+			BonusDay = today;
+			int hit = new Random(Member * 100000 + today.DayOfYear + today.Year).Next(BonusItems.Length);
+			Give(BonusItems[hit][0], BonusItems[hit][1]);
+			int continueNum = BonusDays % ContinueEvery == 0 ? ContinuePieces : 0;
+			Give(101, continueNum);
+			return new Dictionary<string, object>
+			{
+				["list"] = Keyed(BonusItems.Select(i => new Dictionary<string, object> { ["item"] = i[0].ToString(), ["num"] = i[1], ["mode"] = i[2] }).ToList()),
+				["hit_no"] = hit,
+				["list_num"] = BonusItems.Length,
+				["continue_item"] = "101",
+				["continue_item_num"] = continueNum,
+				["continue_dates"] = BonusDays,
+			};
+		}
+
+		void Give(int item, int count)
+		{
+			if (item == 101) PieceCrystal += count;
+			else Crystal += count;
 		}
 
 		// ---- stage_info ----

@@ -84,9 +84,7 @@ namespace UnityEngine
 				if (t == typeof(GameObject)) return made.gameObject;
 				Component existing = made.gameObject.GetComponentInternal(t);
 				if (existing != null || t.IsAbstract) return existing;
-				existing = made.gameObject.AddComponentInternal(t);
-				Fill(existing, made.gameObject, null, new HashSet<Type>(ancestors) { t });
-				return existing;
+				return Add(made.gameObject, t, ancestors);
 			}
 			if (t == typeof(GameObject))
 			{
@@ -99,10 +97,7 @@ namespace UnityEngine
 				if (ancestors.Contains(t) || t.IsAbstract) return null;
 				var child = new GameObject(name);
 				child.transform.SetParentInternal(owner.transform);
-				Component c = t == typeof(Transform) ? child.transform : child.AddComponentInternal(t);
-				var below = new HashSet<Type>(ancestors) { t };
-				Fill(c, child, null, below);
-				return c;
+				return t == typeof(Transform) ? child.transform : Add(child, t, ancestors);
 			}
 			if (blankAssets.Contains(t)) return Activator.CreateInstance(t);
 			if (!typeof(Object).IsAssignableFrom(t) && !t.IsValueType && t.GetConstructor(Type.EmptyTypes) != null)
@@ -112,6 +107,18 @@ namespace UnityEngine
 				return plain;
 			}
 			return null;
+		}
+
+		// Adds the component (and the ones it requires), then fills them all.
+		static Component Add(GameObject go, Type t, HashSet<Type> ancestors)
+		{
+			Component c = go.AddComponentInternal(t);
+			var below = new HashSet<Type>(ancestors) { t };
+			foreach (Component each in go.components.ToArray())
+			{
+				if (!(each is Transform)) Fill(each, go, null, below);
+			}
+			return c;
 		}
 
 		// ---- Instantiate ----

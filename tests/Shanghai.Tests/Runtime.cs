@@ -58,6 +58,39 @@ namespace Shanghai.Tests
 			Player.Host.Start(scene);
 		}
 
+		// A returning player (not a first boot) on the Title scene, reached from Logo.
+		internal static GameServer ToTitle(Action<GameServer> setUp = null, Action beforeLogo = null)
+		{
+			GameServer server = StartServer();
+			server.Player.InitFlg = 0;
+			setUp?.Invoke(server);
+			Boot("Logo", withServer: true);
+			beforeLogo?.Invoke();
+			Xunit.Assert.True(WaitFor(() => Player.Host.Scene == "Title", 15f));
+			Player.Host.Wait(4f);
+			return server;
+		}
+
+		// On to the map with the title's tap; the day's login bonus already taken unless asked for.
+		internal static GameServer ToMap(Action<GameServer> setUp = null, bool loginBonus = false)
+		{
+			GameServer server = ToTitle(s =>
+			{
+				if (!loginBonus) s.Player.BonusDay = s.Player.Clock().Date;
+				setUp?.Invoke(s);
+			});
+			Player.Host.Send("Title", "OnClickDisplay", null);
+			Xunit.Assert.True(WaitFor(() => Player.Host.Scene == "StageSelectVer2"));
+			Player.Host.Wait(1f);
+			return server;
+		}
+
+		// Every component of that type on the scene's objects.
+		internal static System.Collections.Generic.IEnumerable<T> All<T>()
+		{
+			return System.Linq.Enumerable.SelectMany(UnityEngine.Engine.SceneObjects(), go => go.GetComponents<T>());
+		}
+
 		// Runs frames until the condition holds, for at most the given simulated seconds.
 		internal static bool WaitFor(Func<bool> condition, float seconds = 10f)
 		{

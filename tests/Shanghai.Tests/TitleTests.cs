@@ -9,35 +9,23 @@ namespace Shanghai.Tests
 	// J4, J28, J38, J42 on the Title scene, reached from Logo as the game reaches it.
 	public class TitleTests
 	{
-		static GameServer ToTitle(System.Action<GameServer> setUp = null, System.Action beforeLogo = null)
-		{
-			GameServer server = Runtime.StartServer();
-			server.Player.InitFlg = 0;
-			setUp?.Invoke(server);
-			Runtime.Boot("Logo", withServer: true);
-			beforeLogo?.Invoke();
-			Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "Title", 15f));
-			Player.Host.Wait(4f);
-			return server;
-		}
-
 		static string Log { get { return Runtime.Log.ToString(); } }
 
 		[Fact]
 		public void ATapGoesToTheMapToBundleLoadingOrToTheContinuePrompt()
 		{
-			ToTitle();
+			Runtime.ToTitle();
 			Player.Host.Send("Title", "OnClickDisplay", null);
 			Player.Host.Wait(1f);
 			Assert.Contains("LoadLevel(\"StageSelectVer2\")", Log);
 
-			ToTitle(server => server.Player.MaxStage = 25);
+			Runtime.ToTitle(server => server.Player.MaxStage = 25);
 			Player.Host.Send("Title", "OnClickDisplay", null);
 			Player.Host.Wait(1f);
 			Assert.Contains("LoadLevel(\"LoadAssetBundle\")", Log);
 			Assert.Equal("StageSelectVer2", CommonManager.GetInstance().nextSceneParm[NextSceneParamKey.NextScene]);
 
-			ToTitle(null, () => UserDataUtil.GetDataManager().writeBytesFromText(
+			Runtime.ToTitle(null, () => UserDataUtil.GetDataManager().writeBytesFromText(
 				Application.persistentDataPath + "/continue.dat", "{\"stage_num\":1}"));
 			Player.Host.Send("Title", "OnClickDisplay", null);
 			Player.Host.Wait(1f);
@@ -48,15 +36,15 @@ namespace Shanghai.Tests
 		[Fact]
 		public void PromptsFollowTheFlags()
 		{
-			ToTitle(server => server.Player.NewList = 1);
+			Runtime.ToTitle(server => server.Player.NewList = 1);
 			Assert.Contains("popup_new_present_title", Player.Host.Dump("CommonManager/popupRoot"));
 
-			ToTitle(null, () => PlayerPrefsManager.SetPushHelpFlg(true));
+			Runtime.ToTitle(null, () => PlayerPrefsManager.SetPushHelpFlg(true));
 			string screen = Player.Host.Dump("CommonManager/popupRoot");
 			Assert.Contains("popup_push_help_title", screen);
 			Assert.False(PlayerPrefsManager.IsPushHelp());
 
-			ToTitle(null, () => PlayerPrefsManager.SetExecuteHandoverCode("AB12CD34"));
+			Runtime.ToTitle(null, () => PlayerPrefsManager.SetExecuteHandoverCode("AB12CD34"));
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("HandOveringPopup")));
 
 			Player.Host.Send("Title", "OnClickExitButton", null);
@@ -69,14 +57,14 @@ namespace Shanghai.Tests
 		[Fact]
 		public void TheNewsShowsOnTheMarquee()
 		{
-			ToTitle(server => server.Player.News[0]["message"] = "Stage 106 is open");
+			Runtime.ToTitle(server => server.Player.News[0]["message"] = "Stage 106 is open");
 			Assert.Contains("Stage 106 is open", Player.Host.Dump("Title/titleAnimationController/marqueeLabel"));
 		}
 
 		[Fact]
 		public void TheInquiryCodeIsFetchedOnceForTheHelpPage()
 		{
-			ToTitle(server => server.Player.Member = 42);
+			Runtime.ToTitle(server => server.Player.Member = 42);
 			Player.Host.Send("titleButtons", "OnClickInquiryButton", null);
 			Player.Host.Wait(0.5f);
 			Player.Host.Send("titleButtons", "OnClickInquiryButton", null);
@@ -89,7 +77,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void TheDebugToolAddsCrystalsOnTheServer()
 		{
-			GameServer server = ToTitle(s => s.Player.Crystal = 2);
+			GameServer server = Runtime.ToTitle(s => s.Player.Crystal = 2);
 			Player.Host.Send("titleButtons", "OnClickDebugToolButton", null);
 			Player.Host.Wait(0.5f);
 			Player.Host.Send("addCrystalInput", "OnInput", "10");

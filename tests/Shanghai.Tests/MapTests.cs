@@ -1,0 +1,137 @@
+using System.Linq;
+using Obnedor;
+using Server;
+using UnityEngine;
+using Xunit;
+
+namespace Shanghai.Tests
+{
+	// J7-J10, J33, J34: the map, its status bar, area select, starting a stage, stamina, login bonus.
+	public class MapTests
+	{
+		static string Log { get { return Runtime.Log.ToString(); } }
+
+		static string SphereOf(int stageNum)
+		{
+			return Runtime.All<StageSphereBase>().First(s => s.StageData.StageNum == stageNum).GetType().Name;
+		}
+
+		[Fact]
+		public void EachStageGetsTheSphereOfItsState()
+		{
+			Runtime.ToMap(server =>
+			{
+				server.Player.MaxStage = 3;
+				server.Player.Stages[1] = Enumerable.Range(0, 3).Select(_ => new[] { 4200, 0, 0 }).ToList();
+			});
+
+			Assert.Equal("ClearStageSphere", SphereOf(3));
+			Assert.Equal("CurrentStageSphere", SphereOf(4));
+			Assert.Equal("DeactiveStageSphere", SphereOf(5));
+			Assert.Equal("BossStageSphere", SphereOf(25));
+			Assert.Equal("WhiteHoleStageSphere", SphereOf(106));
+			Assert.Equal(3, UserDataUtil.GetDataManager().StageData.StageList[0].ClearedRank);
+		}
+
+		[Fact]
+		public void TheStatusBarShowsTheStatusAndItsPlusRecoversStamina()
+		{
+			GameServer server = Runtime.ToMap(s => { s.Player.Crystal = 2; s.Player.PieceCrystal = 150; s.Player.Heart = 1; });
+			string bar = Player.Host.Dump("StageSelectVer2/statusView");
+			Assert.Contains("crystalCountLabel [UILabel] \"2\"", bar);
+			Assert.Contains("crystalCountLabel [UILabel] \"150\"", bar);
+			Assert.Contains("staminaCountLabel [UILabel] \"1\"", bar);
+
+			Player.Host.Send("staminaView", "OnClickPlusButton", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Runtime.Popup("RecoverStaminaPopup"), "OnClickLeftButton", null);
+			Player.Host.Wait(1f);
+			Assert.Equal(5, server.Player.Heart);
+			Assert.Equal(1, server.Player.Crystal);
+			Assert.Contains("staminaCountLabel [UILabel] \"5\"", Player.Host.Dump("StageSelectVer2/statusView"));
+		}
+
+		[Fact]
+		public void AnOpenAreaIsChosenALockedOneRefuses()
+		{
+			// Area 1 finished: the next area opens (reached from the map, as bundles wait on Title).
+			GameServer server = Runtime.ToMap();
+			server.Player.MaxStage = 105;
+			CommunicationUtil.CallGetMainStatus(null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send("areaNameViewJp", "OnClickAreaButton", null);
+			Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "AreaSelect"));
+
+			Player.Host.Send("AreaIcon[2]", "OnMessage", null);
+			Player.Host.Wait(0.5f);
+			Assert.Contains("popup_non_select_area", Player.Host.Dump("CommonManager/popupRoot"));
+
+			Player.Host.Send("AreaIcon[1]", "OnMessage", null);
+			Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "StageSelectVer2"));
+			Player.Host.Wait(0.5f);
+			Assert.Contains("f=stage_info", Log);
+			Assert.Equal(SELECTED_AREA.COW, UserDataUtil.GetShanghaiStatus().CurrentArea);
+			Assert.Equal(101, UserDataUtil.GetDataManager().StageData.StageList.Count);
+		}
+
+		[Fact]
+		public void StartingAStagePaysStaminaAndHandsTheStageToTheGame()
+		{
+			GameServer server = Runtime.ToMap();
+			Player.Host.Click("CurrentStageSphere(Clone)");
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Runtime.Popup("StageSelectPopup"), "OnClickLeftButton", null);
+			Player.Host.Wait(2f);
+
+			Assert.Equal(4, server.Player.Heart);
+			Assert.Contains("LoadLevel(\"Shanghai\")", Log);
+			var param = CommonManager.GetInstance().nextSceneParm;
+			Assert.Equal(1, ((StageDataColumn)param[NextSceneParamKey.StageLevelParam]).StageNum);
+			Assert.Equal(0, ((StageInfo.StageData)param[NextSceneParamKey.StageData]).purchased);
+			Assert.False((bool)param[NextSceneParamKey.UsePiece]);
+		}
+
+		[Fact]
+		public void WithoutStaminaTheShortagePopupCountsDownToTheNextPoint()
+		{
+			Runtime.ToMap(server => { server.Player.Heart = 0; server.Player.Clock = () => System.DateTime.Now.AddSeconds(1798); });
+			Player.Host.Click("CurrentStageSphere(Clone)");
+			Player.Host.Wait(0.5f);
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("ShortageStaminaPopup")));
+			Assert.Null(Player.Host.Find(Runtime.Popup("StageSelectPopup")));
+
+			Assert.True(Runtime.WaitFor(() => UserDataUtil.GetShanghaiStatus().StaminaCnt == 1, 5f));
+			Assert.Equal("30:00", CommonManager.GetInstance().RecoverStaminaTime);
+		}
+
+		[Fact]
+		public void TheLoginBonusIsDrawnOnceADay()
+		{
+			GameServer server = Runtime.ToMap(loginBonus: true);
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("LoginBonusPopup")));
+			int pieces = server.Player.PieceCrystal, crystals = server.Player.Crystal;
+			Assert.True(pieces > 0 || crystals > 0);
+
+			Player.Host.Send("haiArray", "FinishShowArray", null);
+			Player.Host.Click("hai1");
+			Player.Host.Send("hai1", "FinishSelectHaiAnimation", null);
+			Player.Host.Wait(1f);
+			Assert.Equal(pieces, UserDataUtil.GetShanghaiStatus().CrystalPieceCnt);
+
+			var again = new LoginBonusManager();
+			UserDataUtil.GetShanghaiStatus().LoginBonus = true;
+			again.Check();
+			Player.Host.Wait(1f);
+			Assert.Equal(pieces, server.Player.PieceCrystal);
+			Assert.Contains("4150", Player.Host.Dump("CommonManager/popupRoot"));
+
+			server.Player.BonusDay = server.Player.Clock().Date.AddDays(-1);
+			server.Player.BonusDays = 4;
+			UserDataUtil.GetShanghaiStatus().LoginBonus = true;
+			again.Check();
+			Player.Host.Wait(1f);
+			Assert.Equal(5, server.Player.BonusDays);
+			Assert.True(server.Player.PieceCrystal >= pieces + 30);
+		}
+	}
+}
