@@ -3,12 +3,12 @@ using UnityEngine;
 namespace Obnedor
 {
 	/// <summary>
-	/// 星座エリア。 Area i (1..12) is the flag 1 &lt;&lt; (i - 1); NON is no area. CAT lies below
-	/// every area, so every area counts as past it when stages are numbered across areas.
+	/// 星座エリア。 Area i (1..12) is the flag 1 &lt;&lt; (i - 1); NON is no area. CAT lies above
+	/// every area: numbering the stages across areas, each area then takes 100 numbers, the first
+	/// area's extra five folded into its start, so its stages up to 25 keep the first background.
 	/// </summary>
 	public enum SELECTED_AREA
 	{
-		CAT = -1,
 		NON = 0,
 		MOUSE = 1 << 0,
 		COW = 1 << 1,
@@ -22,5 +22,6 @@ namespace Obnedor
 		CHICKEN = 1 << 9,
 		DOG = 1 << 10,
 		WILDBOAR = 1 << 11,
+		CAT = 1 << 12,
 	}
 }

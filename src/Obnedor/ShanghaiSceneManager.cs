@@ -444,7 +444,6 @@ namespace Obnedor
 			barlength = barlength > 1 ? 1 : barlength;
 
 			ScoreBar.transform.localScale = new Vector3(barlength, 1, 1);
-			ScoreBar.transform.localScale = new Vector3((float)ScoreTotal / (float)RankMaxNum, 1, 1);
 
 			int ArankNum = ShLib.CheckMaxScore(HaiKazu, true);
 			// The A-rank marker is shifted by its share of the maximum score across a 130-unit
@@ -1247,7 +1246,7 @@ namespace Obnedor
 			ShanghaiLib.HaiObject[] haiObjArray = sm.getGettbleHaiList();
 			foreach (HaiObject haiObj in haiObjArray) {
 				hdoList.ForEach((obj) => {
-					if (obj.haiObject.isSelectable) {
+					if (obj.haiObject == haiObj) {
 						obj.isDontGet = false;
 					}
 				});
@@ -2088,9 +2087,11 @@ namespace Obnedor
 			}
 			// スコアの保持
 
-			string[] strings1 = getScorehistory.Split(',');
-			foreach (string s in strings1) {
-				getScoreHistory.Push(ObnedorTools.ToInt(s));
+			if (!string.IsNullOrEmpty(getScorehistory)) {
+				string[] strings1 = getScorehistory.Split(',');
+				foreach (string s in strings1) {
+					getScoreHistory.Push(ObnedorTools.ToInt(s));
+				}
 			}
 			if (!string.IsNullOrEmpty(prevcategory)) {
 				string[] strings2 = prevcategory.Split(',');

@@ -8,7 +8,8 @@ namespace Obnedor
 	/// <summary>
 	/// ステージクリアポップアップ。 GameScore shows the score and rank and sends the clear to the
 	/// server (the stage's record, then the new experience and crystal-piece totals); once the count
-	/// is shown, closing opens the clear result and then goes back to the map.
+	/// is shown, closing opens the clear result and then goes back to the map, telling it of a
+	/// cleared rank-up stage and a cleared black hole.
 	/// </summary>
 	public class StageClearPopup : SimplePopup
 	{
@@ -56,6 +57,13 @@ namespace Obnedor
 				ClearResultPopup popup = PopupUtil.CreatePopup<ClearResultPopup>();
 				popup.ClearResult = clearResult;
 				popup.OnCloseFinish = () => {
+					CommonManager commonManager = CommonManager.GetInstance();
+					if (stageData.isRankUp) {
+						commonManager.nextSceneParm[NextSceneParamKey.RankUpStageClear] = true;
+					}
+					if (commonManager.bhManager.BlackHole == 2) {
+						commonManager.bhManager.BlackHole = 3;
+					}
 					ObnedorTools.FindObject<ShanghaiSceneManager>().GotoStageSelect();
 				};
 			});

@@ -102,6 +102,35 @@ namespace Player
 					Lengths = { { "constellationRoots", 5 } },
 				}
 			},
+			{ "Shanghai", new Scene(typeof(ShanghaiSceneManager), typeof(TutorialMainGame))
+				{
+					Children = new[]
+					{
+						new Child("effectBase[0]", typeof(UISpriteAnimation), typeof(SpriteAnimationOnComplete)),
+						new Child("crystalPieceView", typeof(CrystalPieceView)) { Active = false },
+						new Child("crystalPieceView/CristalFrame", typeof(UISprite)),
+						new Child("unlockButtonSprite", typeof(UISprite), typeof(BoxCollider)),
+						new Child("HidenCollider", typeof(BoxCollider)) { Active = false },
+						new Child("GameOverFadeOut", typeof(UITexture)) { Active = false },
+						new Child("BgRect", typeof(UITexture)) { Active = false },
+						new Child("DrawRankUp") { Active = false },
+						new Child("ScoreActivity") { Active = false },
+						new Child("touchBlocker") { Active = false },
+					},
+					Lengths = { { "effectBase", 1 }, { "gameSE", 1 }, { "ScoreStars", 3 } },
+				}
+			},
+			{ "ns_bg_a_all", new Scene(typeof(ModelBgAScene)) },
+			{ "ns_bg_sakura_all", new Scene(typeof(ModelBgSakuraScene)) },
+			{ "ns_bg_d_all", new Scene(typeof(ModelBgDScene)) },
+			{ "Sea", new Scene(typeof(ModelBgSeaScene)) },
+			{ "ns_bg_c_all", new Scene(typeof(ModelBgCScene)) },
+			{ "WaterFall", new Scene(typeof(ModelBgWaterFallScene)) },
+			{ "machupichu", new Scene(typeof(ModelBgMachupichuScene)) },
+			{ "wall", new Scene(typeof(ModelBgWallScene)) },
+			{ "ns_bg_b_all", new Scene(typeof(ModelBgBScene)) },
+			{ "ns_bg_bh_all", new Scene() },
+			{ "ns_bg_boss_beginner", new Scene() },
 			{ "AreaSelect", new Scene(typeof(AreaSelectSceneManager), typeof(TutorialAreaSelect))
 				{
 					Children = Icons(),

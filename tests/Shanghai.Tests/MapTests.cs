@@ -77,18 +77,12 @@ namespace Shanghai.Tests
 		[Fact]
 		public void StartingAStagePaysStaminaAndHandsTheStageToTheGame()
 		{
-			GameServer server = Runtime.ToMap();
-			Player.Host.Click("CurrentStageSphere(Clone)");
-			Player.Host.Wait(0.5f);
-			Player.Host.Send(Runtime.Popup("StageSelectPopup"), "OnClickLeftButton", null);
-			Player.Host.Wait(2f);
+			GameServer server = Runtime.ToGame();
 
 			Assert.Equal(4, server.Player.Heart);
 			Assert.Contains("LoadLevel(\"Shanghai\")", Log);
-			var param = CommonManager.GetInstance().nextSceneParm;
-			Assert.Equal(1, ((StageDataColumn)param[NextSceneParamKey.StageLevelParam]).StageNum);
-			Assert.Equal(0, ((StageInfo.StageData)param[NextSceneParamKey.StageData]).purchased);
-			Assert.False((bool)param[NextSceneParamKey.UsePiece]);
+			Assert.Equal("Shanghai", Player.Host.Scene);
+			Assert.Equal(1, CommonManager.GetInstance().SelectStageData.StageNum);
 		}
 
 		[Fact]

@@ -40,14 +40,14 @@ namespace Shanghai.Tests
 			running = null;
 		}
 
-		internal static void Boot(string scene, bool withServer = false)
+		internal static void Boot(string scene, bool withServer = false, bool keepData = false)
 		{
 			if (!withServer)
 			{
 				StopServer();
 				Environment.SetEnvironmentVariable("SHANGHAI_SERVER", null);
 			}
-			Environment.SetEnvironmentVariable("SHANGHAI_DATA", Path.Combine(Path.GetTempPath(), "shanghai-" + Guid.NewGuid()));
+			if (!keepData) Environment.SetEnvironmentVariable("SHANGHAI_DATA", Path.Combine(Path.GetTempPath(), "shanghai-" + Guid.NewGuid()));
 			Fresh(typeof(MFRequest), "_BaseURL", "");
 			Fresh(typeof(MFRequest), "_BaseURLGetInterval", 0f);
 			Fresh(typeof(MFRequest), "isNetworkInitialized", false);
@@ -59,12 +59,12 @@ namespace Shanghai.Tests
 		}
 
 		// A returning player (not a first boot) on the Title scene, reached from Logo.
-		internal static GameServer ToTitle(Action<GameServer> setUp = null, Action beforeLogo = null)
+		internal static GameServer ToTitle(Action<GameServer> setUp = null, Action beforeLogo = null, GameServer running = null)
 		{
-			GameServer server = StartServer();
+			GameServer server = running ?? StartServer();
 			server.Player.InitFlg = 0;
 			setUp?.Invoke(server);
-			Boot("Logo", withServer: true);
+			Boot("Logo", withServer: true, keepData: running != null);
 			beforeLogo?.Invoke();
 			Xunit.Assert.True(WaitFor(() => Player.Host.Scene == "Title", 15f));
 			Player.Host.Wait(4f);
@@ -82,6 +82,18 @@ namespace Shanghai.Tests
 			Player.Host.Send("Title", "OnClickDisplay", null);
 			Xunit.Assert.True(WaitFor(() => Player.Host.Scene == "StageSelectVer2"));
 			Player.Host.Wait(1f);
+			return server;
+		}
+
+		// On from the map into the current stage, its stamina paid, its tiles shown.
+		internal static GameServer ToGame()
+		{
+			GameServer server = ToMap();
+			Player.Host.Click("CurrentStageSphere(Clone)");
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Popup("StageSelectPopup"), "OnClickLeftButton", null);
+			Xunit.Assert.True(WaitFor(() => Player.Host.Scene == "Shanghai"));
+			Player.Host.Wait(4f);
 			return server;
 		}
 

@@ -31,6 +31,12 @@ namespace Shanghai.Tests
 			Player.Host.Wait(1f);
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("ConfirmRestartGamePopup")));
 			Assert.DoesNotContain("LoadLevel(\"StageSelectVer2\")", Log);
+
+			// Declining drops the saved game and goes on to the map.
+			Player.Host.Send(Runtime.Popup("ConfirmRestartGamePopup"), "OnClose", null);
+			Player.Host.Wait(1f);
+			Assert.False(File.Exists(Application.persistentDataPath + "/continue.dat"));
+			Assert.Contains("LoadLevel(\"StageSelectVer2\")", Log);
 		}
 
 		[Fact]

@@ -1,0 +1,211 @@
+using System.IO;
+using System.Linq;
+using Obnedor;
+using Server;
+using ShanghaiLib;
+using UnityEngine;
+using Xunit;
+
+namespace Shanghai.Tests
+{
+	// J11-J15, J19, J20, J22, J23, J5: the game scene on small layouts, played by taps on free tiles.
+	public class GameTests
+	{
+		static string Log { get { return Runtime.Log.ToString(); } }
+		static ShanghaiSceneManager Scene { get { return ObnedorTools.FindObject<ShanghaiSceneManager>(); } }
+
+		// Two rows of four on one layer.
+		static readonly byte[] Rows = Layouts.Dat((0, 0, 0), (4, 0, 0), (8, 0, 0), (12, 0, 0), (0, 4, 0), (4, 4, 0), (8, 4, 0), (12, 4, 0));
+
+		// The game scene on a stage of that layout, its tiles shown.
+		static GameServer Start(byte[] layout, bool keepData = false)
+		{
+			GameServer server = Runtime.StartServer();
+			Runtime.Boot("Shanghai", withServer: true, keepData: keepData);
+			var stage = new StageDataColumn { StageNum = 1, DatFile = new TextAsset(layout) { name = "test" }, RandomNum = 1, StageLevel = 1 };
+			CommonManager commonManager = CommonManager.GetInstance();
+			commonManager.nextSceneParm[NextSceneParamKey.StageLevelParam] = stage;
+			commonManager.nextSceneParm[NextSceneParamKey.StageData] = new StageInfo.StageData(0, 0, 0);
+			Player.Host.Wait(3f);
+			return server;
+		}
+
+		static void Tap(HaiObject hai)
+		{
+			Player.Host.Click("Shanghai/targetPanel/" + Scene.hdoList.First(h => h.haiObject == hai).name);
+		}
+
+		// Takes a free pair, the one of the lowest pair id; returns it.
+		static HaiObject[] TakePair()
+		{
+			HaiObject[] free = Scene.sm.getGettbleHaiList().OrderBy(h => h.pairID).ToArray();
+			HaiObject[] pair = { free[0], free.First(h => h != free[0] && h.type.ID == free[0].type.ID) };
+			Tap(pair[0]);
+			Tap(pair[1]);
+			Player.Host.Wait(0.2f);
+			return pair;
+		}
+
+		static int Score { get { return int.Parse(Player.Host.Find("Shanghai/ScoreLabel").GetComponent<UILabel>().text); } }
+
+		[Fact]
+		public void AStageIsPlayedToTheClearScoredAndReported()
+		{
+			GameServer server = Start(Rows);
+			Assert.Equal(8, Scene.hdoList.Count);
+			Assert.All(Scene.hdoList, h => Assert.StartsWith("pai_c_0", h.sprite.spriteName));
+			Assert.Contains("LoadLevelAdditive(\"ns_bg_a_all\")", Log);
+			Tap(Scene.sm.haiList[1]);
+			Assert.Null(Scene.selectedHaiObject);
+
+			int expected = 0, count = 0, combo = 1;
+			ushort lastCategory = 0;
+			uint lastType = 0;
+			for (int i = 0; i < 4; i++)
+			{
+				HaiObject[] pair = TakePair();
+				ushort category = (ushort)pair[0].type.Category;
+				int mag = category == 7 || category == 8 ? 9 : category >= 4 && category <= 6 ? 7 : 5;
+				combo = category == lastCategory ? combo + 1 : 1;
+				lastCategory = category;
+				count++;
+				expected += mag * count * combo + (pair[0].type.ID == lastType ? 50 : 0);
+				lastType = pair[0].type.ID;
+				Assert.False(pair[0].isAlive || pair[1].isAlive);
+			}
+			Assert.Equal(expected, Score);
+
+			Player.Host.Wait(1.5f);
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("NormalStageClearPopup")));
+			Assert.Equal(expected, server.Player.Stages[1][0][0]);
+			Assert.Equal(1, server.Player.MaxStage);
+			Assert.True(UserDataUtil.GetDataManager().StageData.StageList[0].isCleared);
+
+			Player.Host.Send(Runtime.Popup("NormalStageClearPopup"), "OnClose", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
+			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
+			Player.Host.Wait(1.5f);
+			Assert.Contains("LoadLevel(\"StageSelectVer2\")", Log);
+		}
+
+		[Fact]
+		public void RanksFollowTheTileCount()
+		{
+			Assert.Equal(1, ShLib.CheckRank(48, 2999));
+			Assert.Equal(2, ShLib.CheckRank(48, 3000));
+			Assert.Equal(3, ShLib.CheckRank(72, 8500));
+			Assert.Equal(2, ShLib.CheckRank(108, 14999));
+			Assert.Equal(1, ShLib.CheckRank(8, 24999));
+			Assert.Equal(3, ShLib.CheckRank(144, 30000));
+			Assert.Equal(15000, ShLib.CheckMaxScore(108, false));
+		}
+
+		[Fact]
+		public void WithoutThe3dOptionTheBoardHasTheFlatBackground()
+		{
+			Runtime.StartServer();
+			Runtime.Boot("TheFirstDownload", withServer: true);
+			OptionManager.Instance.Is3dView = false;
+			Start(Rows, keepData: true);
+			Assert.DoesNotContain("LoadLevelAdditive", Log);
+			Assert.NotNull(Player.Host.Find("Shanghai/background").GetComponent<UITexture>().mainTexture);
+			Assert.Equal(8, Scene.hdoList.Count(h => h.alpha == 1f));
+		}
+
+		[Fact]
+		public void HintMarksATakeablePairAndCountsDown()
+		{
+			Start(Rows);
+			Player.Host.Send("Shanghai", "UpdateHintState", null);
+			HaiDisplayObject[] hinted = Scene.hdoList.Where(h => h.isHint).ToArray();
+
+			Assert.Equal(2, Scene.HintCount);
+			Assert.True(hinted.Length >= 2);
+			Assert.Single(hinted.Select(h => h.haiObject.type.ID).Distinct());
+			Assert.All(hinted, h => Assert.Contains(h.haiObject, Scene.sm.getGettbleHaiList()));
+		}
+
+		[Fact]
+		public void UndoPutsThePairBackAndTakesItsScoreOff()
+		{
+			Start(Rows);
+			HaiObject[] pair = TakePair();
+			Assert.True(Score > 0);
+
+			Player.Host.Send("Shanghai", "UndoLastMinuteGetHai", null);
+			Assert.True(pair[0].isAlive && pair[1].isAlive);
+			Assert.Equal(0, Score);
+			Assert.Equal(2, Scene.UndoCount);
+		}
+
+		[Fact]
+		public void ADeadlockOpensItsPopupAndUndoGoesBack()
+		{
+			// Two towers of two and a free pair beside them; the towers' tops don't match.
+			Start(Layouts.Dat((0, 0, 0), (0, 0, 1), (8, 0, 0), (8, 0, 1), (16, 0, 0), (24, 0, 0)));
+			HaiObject[] tiles = Scene.sm.haiList.ToArray();
+			var a = new HaiType(HaiTypeCategory.WAN, 1);
+			var b = new HaiType(HaiTypeCategory.WAN, 2);
+			var c = new HaiType(HaiTypeCategory.WAN, 3);
+			tiles[0].type = b; tiles[1].type = a; tiles[2].type = a; tiles[3].type = b; tiles[4].type = c; tiles[5].type = c;
+
+			Tap(tiles[4]);
+			Tap(tiles[5]);
+			Player.Host.Wait(2f);
+			Assert.True(Scene.IsDeadlocked);
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("DeadlockPopup")));
+
+			Player.Host.Send(Runtime.Popup("DeadlockPopup"), "OnClickUndoButton", null);
+			Player.Host.Wait(1f);
+			Assert.True(tiles[4].isAlive && tiles[5].isAlive);
+			Assert.False(Scene.IsDeadlocked);
+		}
+
+		[Fact]
+		public void GivingUpReturnsToTheMapWhichOffersTheStageAgain()
+		{
+			GameServer server = Runtime.ToGame();
+
+			Player.Host.Send("Shanghai", "OnClickExitButton", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Runtime.Popup("GiveUpPopup"), "OnClickGiveUpButton", null);
+			Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "StageSelectVer2"));
+			Player.Host.Wait(1f);
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("StageSelectPopup")));
+			Assert.Equal(4, server.Player.Heart);
+		}
+
+		[Fact]
+		public void APopupFreezesTheBoardAndPauseSavesItForTheNextStart()
+		{
+			GameServer server = Runtime.ToGame();
+			HaiObject[] taken = TakePair();
+			int score = Score;
+			uint[] faces = Scene.sm.haiList.Select(h => h.type.ID).ToArray();
+
+			Player.Host.Send("Shanghai", "OnClickExitButton", null);
+			Player.Host.Wait(1f);
+			string time = Player.Host.Find("Shanghai/gameTime").GetComponent<UILabel>().text;
+			Player.Host.Wait(2f);
+			Assert.Equal(time, Player.Host.Find("Shanghai/gameTime").GetComponent<UILabel>().text);
+			Assert.All(Scene.hdoList.Where(h => h.haiObject.isAlive), h => Assert.True(h.isFuse));
+
+			Player.Host.Pause(true);
+			Assert.True(File.Exists(Application.persistentDataPath + "/continue.dat"));
+
+			// The next start: the title's tap offers the saved game, and it comes back as it was.
+			Runtime.ToTitle(running: server);
+			Player.Host.Send("Title", "OnClickDisplay", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Runtime.Popup("ConfirmRestartGamePopup"), "OnClickLeftButton", null);
+			Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "Shanghai"));
+			Player.Host.Wait(3f);
+
+			Assert.Equal(faces, Scene.sm.haiList.Select(h => h.type.ID).ToArray());
+			Assert.Equal(new[] { taken[0].id, taken[1].id }, Scene.sm.haiList.Where(h => !h.isAlive).Select(h => h.id).OrderBy(i => i).ToArray());
+			Assert.Equal(score, Score);
+			Assert.Null(UserDataUtil.GetDataManager().ContinueJson);
+		}
+	}
+}
