@@ -5,13 +5,26 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+// A callback, or a message to an object as a prefab's or scene's inspector wiring sends it (that
+// part is serialized, so a copy sends to the copy).
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
 	readonly Callback callback;
+	[SerializeField] GameObject target;
+	[SerializeField] string message;
+
+	EventDelegate() { }
 
 	public EventDelegate(Callback call) { callback = call; }
+
+	internal EventDelegate(GameObject target, string message)
+	{
+		this.target = target;
+		this.message = message;
+	}
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
 	{
@@ -22,7 +35,11 @@ public class EventDelegate
 
 	internal static void Execute(List<EventDelegate> list)
 	{
-		foreach (EventDelegate d in list.ToArray()) d.callback?.Invoke();
+		foreach (EventDelegate d in list.ToArray())
+		{
+			d.callback?.Invoke();
+			if (d.target) d.target.SendMessage(d.message, null, SendMessageOptions.RequireReceiver);
+		}
 	}
 }
 

@@ -3,8 +3,10 @@
 //   <path>.json                  a description of an asset or a prefab, in this one plain format:
 //     asset:  { "type": "<ScriptableObject class>", "fields": { <fields> } }
 //     prefab: { "name": "...", "active": true, "position": [x, y, z],
-//               "components": [ { "type": "<Component class>", "fields": { <fields> } } ],
+//               "components": [ { "type": "<Component class>", "fields": { <fields> },
+//                                 "enabled": false, "send": "<child/path>:<Method>" } ],
 //               "children": [ <prefab>, ... ] }
+//     ("send", on a tween: the message its end sends to that object of the prefab, "" its root)
 //     <fields>: "field": value, where a value is a number, a bool, a string (also an enum member's
 //     name), [x, y(, z)] for a Vector2/Vector3, [r, g, b(, a)] for a Color, a list for an array or a
 //     List<>, { "resource": "<path>" } for another resource, { "ref": "<child/path>" } for an object
@@ -88,10 +90,17 @@ namespace UnityEngine
 						SetFields(c, fields, root);
 						foreach (JsonProperty p in fields.EnumerateObject())
 						{
-							if (p.Value.ValueKind == JsonValueKind.Number) lengths[p.Name] = p.Value.GetInt32();
+							if (p.Value.ValueKind == JsonValueKind.Number && p.Value.TryGetInt32(out int n)) lengths[p.Name] = n;
 						}
 					}
 					Serialized.Fill(c, c.gameObject, lengths, new HashSet<Type> { c.GetType() });
+					if (desc.TryGetProperty("enabled", out JsonElement enabled)) ((Behaviour)c).enabled = enabled.GetBoolean();
+					if (desc.TryGetProperty("send", out JsonElement send))
+					{
+						string[] to = send.GetString().Split(':');
+						GameObject target = to[0] == "" ? root : root.transform.FindChild(to[0]).gameObject;
+						((UITweener)c).onFinished.Add(new EventDelegate(target, to[1]));
+					}
 				}
 				return root;
 			});

@@ -87,6 +87,12 @@ namespace Shanghai.Tests
 			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
 			Player.Host.Wait(1.5f);
 			Assert.Contains("LoadLevel(\"StageSelectVer2\")", Log);
+
+			// The map plays the clear: stage 1's sphere turns cleared and the next one current.
+			Player.Host.Wait(4f);
+			Assert.Equal("ClearStageSphere", Runtime.All<StageSphereBase>().First(sphere => sphere.StageData.StageNum == 1).GetType().Name);
+			Assert.True(Player.Host.Find("StageSelectVer2/goTouchHere").activeSelf);
+			Assert.False(Player.Host.Find("StageSelectVer2/touchBlocker").activeSelf);
 		}
 
 		[Fact]
