@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -42,20 +41,13 @@ namespace Obnedor
 
 		private void SendCrystalPayment()
 		{
-			Indicator.Show();
 			var param = new Dictionary<string, object> {
 				{ "crystal_payment", 1 }
 			};
-			CommunicationUtil.MainStatus((MFRequestData result) => {
-				try {
-					ShanghaiStatus.SetMainStatus(new MainStatus(result));
-					UpdateView();
-					base.OnClickLeftButton();
-				} catch (ArgumentException) {
-					PopupUtil.CommunicationError(result, false, () => { isPushButton = false; });
-				}
-				Indicator.Stop();
-			}, CommunicationUtil.CreateParam(param));
+			SendStatusChange(param, () => {
+				UpdateView();
+				base.OnClickLeftButton();
+			}, () => { isPushButton = false; });
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Obnedor
@@ -72,6 +73,25 @@ namespace Obnedor
 				NGUITools.Destroy(gameObject);
 				finish();
 			}));
+		}
+
+		/// <summary>
+		/// 状態変更を送る (main_status set): on success the player's status is updated and onSuccess
+		/// runs; on a failure the error popup shows and onFailure runs when it closes.
+		/// </summary>
+		protected void SendStatusChange(Dictionary<string, object> param, Action onSuccess, Action onFailure)
+		{
+			Indicator.Show();
+			CommunicationUtil.MainStatus((MFRequestData result) => {
+				Indicator.Stop();
+				try {
+					UserDataUtil.GetShanghaiStatus().SetMainStatus(new MainStatus(result));
+				} catch (ArgumentException) {
+					PopupUtil.CommunicationError(result, false, onFailure);
+					return;
+				}
+				onSuccess();
+			}, CommunicationUtil.CreateParam(param));
 		}
 
 		private IEnumerator WaitAndRun(Action action)

@@ -83,21 +83,10 @@ namespace Obnedor
 
 		private void SendHeartPayment(StageInfo.StageData record)
 		{
-			Indicator.Show();
-			ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
 			var param = new Dictionary<string, object> {
 				{ "heart_payment", 1 }
 			};
-			CommunicationUtil.MainStatus((MFRequestData result) => {
-				Indicator.Stop();
-				try {
-					status.SetMainStatus(new MainStatus(result));
-				} catch (ArgumentException) {
-					PopupUtil.CommunicationError(result, false, () => { isPushButton = false; });
-					return;
-				}
-				StartCoroutine(ConsumeStamina(record));
-			}, CommunicationUtil.CreateParam(param));
+			SendStatusChange(param, () => StartCoroutine(ConsumeStamina(record)), () => { isPushButton = false; });
 		}
 
 		private IEnumerator ConsumeStamina(StageInfo.StageData record)

@@ -26,9 +26,9 @@ namespace Obnedor
 			OnOpenFinish = () => {
 				scene.EnableTouchBlocker(false);
 			};
-			// Closing through the left button reopens the deadlock popup with the
-			// infinite-operations animation and refreshes the scene's button label.
-			OnLeftButtonCloseFinish = () => {
+			// Unless the caller set its own, closing through the left button reopens the deadlock
+			// popup with the infinite-operations animation and refreshes the scene's button label.
+			if (OnLeftButtonCloseFinish == null) OnLeftButtonCloseFinish = () => {
 				if (scene.IsDeadlocked) {
 					DeadlockPopup deadlockPopup = PopupUtil.CreatePopup<DeadlockPopup>();
 					deadlockPopup.PlayInfiniteOperationsAnimation();
@@ -36,8 +36,8 @@ namespace Obnedor
 				scene.UpdateButtonLabel();
 			};
 			// Any other close still reopens the deadlock popup if the board has no moves left, so
-			// the player is never left on a stuck board.
-			OnCloseFinish = () => {
+			// the player is never left on a stuck board (unless the caller set its own).
+			if (OnCloseFinish == null) OnCloseFinish = () => {
 				if (scene.IsDeadlocked) {
 					PopupUtil.CreatePopup<DeadlockPopup>();
 				}

@@ -149,6 +149,8 @@ public class UISlider : UIProgressBar
 public class UIToggle : UIWidgetContainer
 {
 	public bool value { get; set; }
+
+	void OnClick() { value = !value; }
 }
 
 public class UIInput : MonoBehaviour

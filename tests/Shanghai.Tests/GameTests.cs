@@ -12,50 +12,17 @@ namespace Shanghai.Tests
 	public class GameTests
 	{
 		static string Log { get { return Runtime.Log.ToString(); } }
-		static ShanghaiSceneManager Scene { get { return ObnedorTools.FindObject<ShanghaiSceneManager>(); } }
-
-		// Two rows of four on one layer.
-		static readonly byte[] Rows = Layouts.Dat((0, 0, 0), (4, 0, 0), (8, 0, 0), (12, 0, 0), (0, 4, 0), (4, 4, 0), (8, 4, 0), (12, 4, 0));
-
-		// The game scene on a stage of that layout, its tiles shown.
-		static GameServer Start(byte[] layout, bool keepData = false)
-		{
-			GameServer server = Runtime.StartServer();
-			Runtime.Boot("Shanghai", withServer: true, keepData: keepData);
-			var stage = new StageDataColumn { StageNum = 1, DatFile = new TextAsset(layout) { name = "test" }, RandomNum = 1, StageLevel = 1 };
-			CommonManager commonManager = CommonManager.GetInstance();
-			commonManager.nextSceneParm[NextSceneParamKey.StageLevelParam] = stage;
-			commonManager.nextSceneParm[NextSceneParamKey.StageData] = new StageInfo.StageData(0, 0, 0);
-			Player.Host.Wait(3f);
-			return server;
-		}
-
-		static void Tap(HaiObject hai)
-		{
-			Player.Host.Click("Shanghai/targetPanel/" + Scene.hdoList.First(h => h.haiObject == hai).name);
-		}
-
-		// Takes a free pair, the one of the lowest pair id; returns it.
-		static HaiObject[] TakePair()
-		{
-			HaiObject[] free = Scene.sm.getGettbleHaiList().OrderBy(h => h.pairID).ToArray();
-			HaiObject[] pair = { free[0], free.First(h => h != free[0] && h.type.ID == free[0].type.ID) };
-			Tap(pair[0]);
-			Tap(pair[1]);
-			Player.Host.Wait(0.2f);
-			return pair;
-		}
-
-		static int Score { get { return int.Parse(Player.Host.Find("Shanghai/ScoreLabel").GetComponent<UILabel>().text); } }
+		static ShanghaiSceneManager Scene { get { return Game.Scene; } }
+		static readonly byte[] Rows = Game.Rows;
 
 		[Fact]
 		public void AStageIsPlayedToTheClearScoredAndReported()
 		{
-			GameServer server = Start(Rows);
+			GameServer server = Game.Start(Rows);
 			Assert.Equal(8, Scene.hdoList.Count);
 			Assert.All(Scene.hdoList, h => Assert.StartsWith("pai_c_0", h.sprite.spriteName));
 			Assert.Contains("LoadLevelAdditive(\"ns_bg_a_all\")", Log);
-			Tap(Scene.sm.haiList[1]);
+			Game.Tap(Scene.sm.haiList[1]);
 			Assert.Null(Scene.selectedHaiObject);
 
 			int expected = 0, count = 0, combo = 1;
@@ -63,7 +30,7 @@ namespace Shanghai.Tests
 			uint lastType = 0;
 			for (int i = 0; i < 4; i++)
 			{
-				HaiObject[] pair = TakePair();
+				HaiObject[] pair = Game.TakePair();
 				ushort category = (ushort)pair[0].type.Category;
 				int mag = category == 7 || category == 8 ? 9 : category >= 4 && category <= 6 ? 7 : 5;
 				combo = category == lastCategory ? combo + 1 : 1;
@@ -73,7 +40,7 @@ namespace Shanghai.Tests
 				lastType = pair[0].type.ID;
 				Assert.False(pair[0].isAlive || pair[1].isAlive);
 			}
-			Assert.Equal(expected, Score);
+			Assert.Equal(expected, Game.Score);
 
 			Player.Host.Wait(1.5f);
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("NormalStageClearPopup")));
@@ -113,7 +80,7 @@ namespace Shanghai.Tests
 			Runtime.StartServer();
 			Runtime.Boot("TheFirstDownload", withServer: true);
 			OptionManager.Instance.Is3dView = false;
-			Start(Rows, keepData: true);
+			Game.Start(Rows, keepData: true);
 			Assert.DoesNotContain("LoadLevelAdditive", Log);
 			Assert.NotNull(Player.Host.Find("Shanghai/background").GetComponent<UITexture>().mainTexture);
 			Assert.Equal(8, Scene.hdoList.Count(h => h.alpha == 1f));
@@ -122,7 +89,7 @@ namespace Shanghai.Tests
 		[Fact]
 		public void HintMarksATakeablePairAndCountsDown()
 		{
-			Start(Rows);
+			Game.Start(Rows);
 			Player.Host.Send("Shanghai", "UpdateHintState", null);
 			HaiDisplayObject[] hinted = Scene.hdoList.Where(h => h.isHint).ToArray();
 
@@ -135,13 +102,13 @@ namespace Shanghai.Tests
 		[Fact]
 		public void UndoPutsThePairBackAndTakesItsScoreOff()
 		{
-			Start(Rows);
-			HaiObject[] pair = TakePair();
-			Assert.True(Score > 0);
+			Game.Start(Rows);
+			HaiObject[] pair = Game.TakePair();
+			Assert.True(Game.Score > 0);
 
 			Player.Host.Send("Shanghai", "UndoLastMinuteGetHai", null);
 			Assert.True(pair[0].isAlive && pair[1].isAlive);
-			Assert.Equal(0, Score);
+			Assert.Equal(0, Game.Score);
 			Assert.Equal(2, Scene.UndoCount);
 		}
 
@@ -149,15 +116,15 @@ namespace Shanghai.Tests
 		public void ADeadlockOpensItsPopupAndUndoGoesBack()
 		{
 			// Two towers of two and a free pair beside them; the towers' tops don't match.
-			Start(Layouts.Dat((0, 0, 0), (0, 0, 1), (8, 0, 0), (8, 0, 1), (16, 0, 0), (24, 0, 0)));
+			Game.Start(Layouts.Dat((0, 0, 0), (0, 0, 1), (8, 0, 0), (8, 0, 1), (16, 0, 0), (24, 0, 0)));
 			HaiObject[] tiles = Scene.sm.haiList.ToArray();
 			var a = new HaiType(HaiTypeCategory.WAN, 1);
 			var b = new HaiType(HaiTypeCategory.WAN, 2);
 			var c = new HaiType(HaiTypeCategory.WAN, 3);
 			tiles[0].type = b; tiles[1].type = a; tiles[2].type = a; tiles[3].type = b; tiles[4].type = c; tiles[5].type = c;
 
-			Tap(tiles[4]);
-			Tap(tiles[5]);
+			Game.Tap(tiles[4]);
+			Game.Tap(tiles[5]);
 			Player.Host.Wait(2f);
 			Assert.True(Scene.IsDeadlocked);
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("DeadlockPopup")));
@@ -166,6 +133,7 @@ namespace Shanghai.Tests
 			Player.Host.Wait(1f);
 			Assert.True(tiles[4].isAlive && tiles[5].isAlive);
 			Assert.False(Scene.IsDeadlocked);
+			Assert.DoesNotContain("Exception", Log);
 		}
 
 		[Fact]
@@ -186,8 +154,8 @@ namespace Shanghai.Tests
 		public void APopupFreezesTheBoardAndPauseSavesItForTheNextStart()
 		{
 			GameServer server = Runtime.ToGame();
-			HaiObject[] taken = TakePair();
-			int score = Score;
+			HaiObject[] taken = Game.TakePair();
+			int score = Game.Score;
 			uint[] faces = Scene.sm.haiList.Select(h => h.type.ID).ToArray();
 
 			Player.Host.Send("Shanghai", "OnClickExitButton", null);
@@ -210,7 +178,7 @@ namespace Shanghai.Tests
 
 			Assert.Equal(faces, Scene.sm.haiList.Select(h => h.type.ID).ToArray());
 			Assert.Equal(new[] { taken[0].id, taken[1].id }, Scene.sm.haiList.Where(h => !h.isAlive).Select(h => h.id).OrderBy(i => i).ToArray());
-			Assert.Equal(score, Score);
+			Assert.Equal(score, Game.Score);
 			Assert.Null(UserDataUtil.GetDataManager().ContinueJson);
 		}
 	}
