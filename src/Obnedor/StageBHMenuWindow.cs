@@ -58,14 +58,14 @@ namespace Obnedor
 			if( CommonManager.GetInstance().bhManager.Counter == -1 ){
 				// The scene message is sent only after the close animation ends.
 				window.onCloseFinish += (obj) => {
-					ShanghaiSceneManager scene = GameObject.FindObjectOfType( typeof(ShanghaiSceneManager) ) as ShanghaiSceneManager;
+					SceneBase scene = ObnedorTools.FindObject<SceneBase>();
 					scene.SendMessage( "RetryStage" , SendMessageOptions.DontRequireReceiver );
 				};
 				window.Close();
 			}else if( CommonManager.GetInstance().bhManager.Counter > 0 ){
 				CommonManager.GetInstance().bhManager.Counter--;
 				window.onCloseFinish += (obj) => {
-					ShanghaiSceneManager scene = GameObject.FindObjectOfType( typeof(ShanghaiSceneManager) ) as ShanghaiSceneManager;
+					SceneBase scene = ObnedorTools.FindObject<SceneBase>();
 					scene.SendMessage( "RetryStage" , SendMessageOptions.DontRequireReceiver );
 				};
 				window.Close();
@@ -84,7 +84,7 @@ namespace Obnedor
 			UIWindow window = GetComponent<UIWindow>();
 
 			window.onCloseFinish += (obj) => {
-				ShanghaiSceneManager scene = GameObject.FindObjectOfType( typeof(ShanghaiSceneManager) ) as ShanghaiSceneManager;
+				SceneBase scene = ObnedorTools.FindObject<SceneBase>();
 				scene.SendMessage( "NewStage" , SendMessageOptions.DontRequireReceiver );
 			};
 			window.Close();
@@ -96,7 +96,7 @@ namespace Obnedor
 			UIWindow window = GetComponent<UIWindow>();
 			
 			window.onCloseFinish += (obj) => {
-				ShanghaiSceneManager scene = GameObject.FindObjectOfType( typeof(ShanghaiSceneManager) ) as ShanghaiSceneManager;
+				SceneBase scene = ObnedorTools.FindObject<SceneBase>();
 				scene.SendMessage( "UndoLastMinuteGetHaiBGM" , SendMessageOptions.DontRequireReceiver );
 				scene.SendMessage( "TimeReplay" , SendMessageOptions.DontRequireReceiver );
 			};
@@ -108,7 +108,7 @@ namespace Obnedor
 			UIWindow window = GetComponent<UIWindow>();
 			
 			window.onCloseFinish += (obj) => {
-				ShanghaiSceneManager scene = GameObject.FindObjectOfType( typeof(ShanghaiSceneManager) ) as ShanghaiSceneManager;
+				SceneBase scene = ObnedorTools.FindObject<SceneBase>();
 				scene.SendMessage( "ReView" , SendMessageOptions.DontRequireReceiver );
 				};
 
@@ -124,7 +124,7 @@ namespace Obnedor
 			if ( InitFlag == false ) {
 				window.onCloseFinish += (obj) => {
 					StageSelectVer2SceneManager scene = GameObject.FindObjectOfType( typeof(StageSelectVer2SceneManager) ) as StageSelectVer2SceneManager;
-					scene.SendMessage( "onClickBlackHole" , SendMessageOptions.DontRequireReceiver );
+					scene.SendMessage( "OnClickBlackHole" , SendMessageOptions.DontRequireReceiver );
 				};
 			}
 

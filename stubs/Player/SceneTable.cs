@@ -120,6 +120,17 @@ namespace Player
 					Lengths = { { "effectBase", 1 }, { "gameSE", 1 }, { "ScoreStars", 3 } },
 				}
 			},
+			{ "ShanghaiMini", new Scene(typeof(ShanghaiMiniSceneManager))
+				{
+					Children = new[]
+					{
+						new Child("effectBase[0]", typeof(UISpriteAnimation), typeof(SpriteAnimationOnComplete)),
+						new Child("HidenCollider", typeof(BoxCollider)) { Active = false },
+						new Child("Tezumari") { Active = false },
+					},
+					Lengths = { { "targetPanel", 4 }, { "effectBase", 1 }, { "gameSE", 1 } },
+				}
+			},
 			{ "ns_bg_a_all", new Scene(typeof(ModelBgAScene)) },
 			{ "ns_bg_sakura_all", new Scene(typeof(ModelBgSakuraScene)) },
 			{ "ns_bg_d_all", new Scene(typeof(ModelBgDScene)) },
