@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -32,6 +33,13 @@ namespace Player
 					foreach (Component c in go.components.ToArray())
 					{
 						Serialized.Fill(c, go, go == root ? scene.Lengths : null, new HashSet<Type> { c.GetType() });
+					}
+				}
+				foreach (KeyValuePair<string, object> value in scene.Values)
+				{
+					foreach (Component c in root.components)
+					{
+						c.GetType().GetField(value.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, value.Value);
 					}
 				}
 			};

@@ -1,7 +1,8 @@
 // The Player's scene table: each scene name the game loads, with the components on the scene's root
 // object, the children the scene file would hold (their components, whether they start active, and
-// the tweens whose end a scene's animation reports by message), and the array lengths. A scene not
-// listed here is reported and the run stays where it is.
+// the tweens whose end a scene's animation reports by message), the array lengths, and the values
+// the scene file gives the root's fields. A scene not listed here is reported and the run stays
+// where it is.
 using System;
 using System.Collections.Generic;
 using Obnedor;
@@ -18,6 +19,7 @@ namespace Player
 			internal Type[] Components;
 			internal Child[] Children = new Child[0];
 			internal Dictionary<string, int> Lengths = new Dictionary<string, int>();
+			internal Dictionary<string, object> Values = new Dictionary<string, object>();
 
 			internal Scene(params Type[] components) { Components = components; }
 		}
@@ -42,6 +44,13 @@ namespace Player
 			var icons = new Child[12];
 			for (int i = 0; i < icons.Length; i++) icons[i] = new Child("AreaIcon[" + i + "]", typeof(AreaIconCotrol), typeof(UIButtonScale2));
 			return icons;
+		}
+
+		static string[] BundleNames()
+		{
+			var names = new List<string> { "stage_bg", "ns_bg_c", "ns_bg_d", "ns_bg_sakura", "ns_bg_sea", "ns_bg_water_fall", "ns_bg_machupichu", "ns_bg_wall" };
+			for (int area = 1; area <= 12; area++) names.Add(string.Format("area_bg_{0:D2}", area));
+			return names.ToArray();
 		}
 
 		internal static readonly Dictionary<string, Scene> Scenes = new Dictionary<string, Scene>
@@ -129,6 +138,12 @@ namespace Player
 						new Child("Tezumari") { Active = false },
 					},
 					Lengths = { { "targetPanel", 4 }, { "effectBase", 1 }, { "gameSE", 1 } },
+				}
+			},
+			{ "LoadAssetBundle", new Scene(typeof(LoadAssetBundleSceneManager))
+				{
+					Children = new[] { new Child("loadAssetBundleView", typeof(LoadAssetBundleView)) },
+					Values = { { "loadAssetBundleNames", BundleNames() } },
 				}
 			},
 			{ "ns_bg_a_all", new Scene(typeof(ModelBgAScene)) },

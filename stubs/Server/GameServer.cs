@@ -19,6 +19,7 @@ namespace Server
 		public PlayerState Player { get; } = new PlayerState();
 		public string MaintenanceMessage { get; set; }
 		public Version MinAppVersion { get; set; } = new Version(1, 0, 0);
+		string Root;
 
 		public void Start(int port)
 		{
@@ -46,12 +47,27 @@ namespace Server
 
 		void Answer(HttpListenerContext context)
 		{
+			string path = context.Request.Url.AbsolutePath;
+			if (path.EndsWith(".unity3d"))
+			{
+				string bundle = Bundles.File(Path.GetFileNameWithoutExtension(path));
+				context.Response.StatusCode = bundle == null ? 404 : 200;
+				if (bundle != null) context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(bundle));
+				context.Response.Close();
+				return;
+			}
+			// The bundles lie beside index.php, under bundles/.
+			string root = context.Request.Url.GetLeftPart(UriPartial.Authority) + path.Substring(0, path.LastIndexOf('/')) + "/bundles";
 			string body;
 			using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
 			Dictionary<string, string> form = Form(body);
 			string code = context.Request.QueryString["f"] ?? (form.TryGetValue("f", out string f) ? f : "");
 			string reply;
-			lock (gate) reply = Reply(code, context.Request.QueryString["current_appversion"], form);
+			lock (gate)
+			{
+				Root = root;
+				reply = Reply(code, context.Request.QueryString["current_appversion"], form);
+			}
 			byte[] bytes = Encoding.UTF8.GetBytes(reply);
 			context.Response.ContentType = "application/json; charset=utf-8";
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -83,7 +99,7 @@ namespace Server
 			envelope["app_version_result"] = current ? "ok" : "ng";
 			try
 			{
-				envelope["data"] = Player.Handle(code, form);
+				envelope["data"] = code == "resource_list" ? Bundles.List(Root) : Player.Handle(code, form);
 				envelope["response"] = "2000";
 			}
 			catch (Refused r)

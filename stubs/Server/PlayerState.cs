@@ -38,6 +38,14 @@ namespace Server
 		const int ContinueEvery = 5;
 		const int ContinuePieces = 30;
 
+		// The shop: item id, the store's product id, and the crystals it gives.
+		static readonly object[][] ShopItems =
+		{
+			new object[] { 100, "item001", 1 }, new object[] { 101, "item002", 6 }, new object[] { 102, "item003", 15 },
+			new object[] { 103, "item004", 20 }, new object[] { 104, "item005", 75 },
+		};
+		public int Purchases;
+
 		// area -> the records of stages 1..k: score, freeplay, purchased
 		public readonly Dictionary<int, List<int[]>> Stages = new Dictionary<int, List<int[]>>();
 		public readonly List<Dictionary<string, object>> News = new List<Dictionary<string, object>>();
@@ -73,6 +81,20 @@ namespace Server
 					return Keyed(News);
 				case "main_loginbonus":
 					return DrawLoginBonus();
+				case "shop_list":
+					return Keyed(ShopItems.Select(i => new Dictionary<string, object>
+					{
+						["item_id"] = i[0].ToString(), ["product_id"] = i[1], ["crystalnum"] = i[2], ["link_item_id"] = "101", ["display"] = 1,
+					}).ToList());
+				case "shop_ispurchase":
+					return new Dictionary<string, object> { ["is_purchase"] = Purchases > 0 ? 1 : 0 };
+				case "shop_receipt":
+					// Posted by the store for a paid transaction: the product's crystals are credited.
+					object[] item = ShopItems.FirstOrDefault(i => (string)i[1] == form.GetValueOrDefault("product_id"));
+					if (item == null) throw new Refused("4160", "unknown product");
+					Crystal += (int)item[2];
+					Purchases++;
+					return Status();
 				case "user_inquirycode":
 					return new Dictionary<string, object> { ["inquirycode"] = string.Format("U{0:D7}", Member) };
 				default:

@@ -3,10 +3,13 @@
 // obtained and requests fail with the game's own not-connected error. SSL exceptions and headers are
 // not needed here. The store part knows a few crystal products and answers every purchase as not
 // paid and every restore as empty, a frame later, as the native side does; only a test's own call
-// may make it answer paid.
+// may make it answer paid or leave a paid transaction for a restore. A paid transaction's receipt is
+// posted to the game server stand-in (f=shop_receipt), which credits the crystals.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 
 namespace Obnedor
@@ -49,29 +52,39 @@ namespace Obnedor
 
 		static readonly FWProductInfo[] products =
 		{
-			Product("crystal_1", "1", "120"),
-			Product("crystal_8", "8", "840"),
-			Product("crystal_20", "20", "1800"),
+			Product("item001", "1", "¥100"),
+			Product("item002", "6", "¥500"),
+			Product("item003", "15", "¥1,000"),
+			Product("item004", "20", "¥2,000"),
+			Product("item005", "75", "¥3,800"),
 		};
 
 		// Set by a test only: the store then answers a purchase as paid.
 		internal static bool answerPaid;
 
+		// Paid transactions not yet delivered, which a restore delivers; only a test adds one.
+		internal static readonly List<string> unfinished = new List<string>();
+
 		static FWProductInfo Product(string id, string crystals, string price)
 		{
-			return new FWProductInfo { productId = id, title = crystals + " crystals", description = crystals + " crystals", price = price, priceLocale = "¥" };
+			return new FWProductInfo { productId = id, title = crystals + " crystals", description = crystals + " crystals", price = price, priceLocale = price };
 		}
 
-		// The native side answers through the listener object a frame later.
-		static void Later(GameObject listener, Action<GameObject> answer)
+		// The native side answers through the listener object a frame later, after posting the
+		// receipts of the paid transactions to the game server.
+		static void Later(GameObject listener, Action<GameObject> answer, params string[] receipts)
 		{
 			if (listener == null) return;
-			listener.GetComponent<MonoBehaviour>().StartCoroutine(Answer(listener, answer));
+			listener.GetComponent<MonoBehaviour>().StartCoroutine(Answer(listener, answer, receipts));
 		}
 
-		static IEnumerator Answer(GameObject listener, Action<GameObject> answer)
+		static IEnumerator Answer(GameObject listener, Action<GameObject> answer, string[] receipts)
 		{
 			yield return null;
+			foreach (string productId in receipts)
+			{
+				yield return new WWW(GetBaseHostpath() + "/index.php?f=shop_receipt", Encoding.UTF8.GetBytes("product_id=" + Uri.EscapeDataString(productId)), null);
+			}
 			if (listener != null) answer(listener);
 		}
 
@@ -101,18 +114,20 @@ namespace Obnedor
 				var l = go.GetComponent<IPaymentRequestListener>();
 				if (paid) l.OnPaymentTransactionPurchasedPostRequest(product.productId);
 				else l.OnPaymentTransactionStateFailed("not paid");
-			});
+			}, paid ? new[] { product.productId } : new string[0]);
 			return true;
 		}
 
 		public static void RestorePayments(string arg)
 		{
-			Later(GameObject.Find(arg), go => go.GetComponent<IRestorePaymentsListener>().OnRestoreFinished(string.Empty));
+			string[] receipts = unfinished.ToArray();
+			unfinished.Clear();
+			Later(GameObject.Find(arg), go => go.GetComponent<IRestorePaymentsListener>().OnRestoreFinished(string.Empty), receipts);
 		}
 
 		public static void GetRestoreItemNum(string arg)
 		{
-			Later(GameObject.Find(arg), go => go.GetComponent<IRestoreNumListener>().onRestoreNum("0"));
+			Later(GameObject.Find(arg), go => go.GetComponent<IRestoreNumListener>().onRestoreNum(unfinished.Count.ToString()));
 		}
 	}
 }

@@ -53,6 +53,10 @@ namespace Shanghai.Tests
 			Fresh(typeof(MFRequest), "isNetworkInitialized", false);
 			Fresh(typeof(Obnedor.OptionManager), "instance", null);
 			Fresh(typeof(Obnedor.CommunicationUtil), "isFinishedCommunication", true);
+			Fresh(typeof(Obnedor.AssetBundleManager), "instance", null);
+			Obnedor.MobaFramework.answerPaid = false;
+			Obnedor.MobaFramework.unfinished.Clear();
+			Obnedor.TapjoyManager.points = 0;
 			Log = new StringWriter();
 			Console.SetOut(Log);
 			Player.Host.Start(scene);
