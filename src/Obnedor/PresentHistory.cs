@@ -12,10 +12,9 @@ namespace Obnedor
 	public class PresentHistory : ApiDataBase
 	{
 		/// <summary>
-		/// Same file name as PresentList uses, so the two classes read and overwrite one shared
-		/// file.
+		/// A file of its own: PresentList keeps the present list in present_data.dat.
 		/// </summary>
-		private readonly string SAVE_DATA_PATH = Application.persistentDataPath + "/present_data.dat";
+		private readonly string SAVE_DATA_PATH = Application.persistentDataPath + "/present_history.dat";
 
 
 		public class History

@@ -17,8 +17,8 @@ namespace Obnedor {
 		}
 
 		void OnMyClick() {
-			// The dat asset itself is handed to the Shanghai scene through the scene parameters.
-			CommonManager.GetInstance().nextSceneParm.Add(NextSceneParamKey.StageLevelParam, datFile);
+			// The Shanghai scene reads its stage from the scene parameters: a stage of this dat file.
+			CommonManager.GetInstance().nextSceneParm.Add(NextSceneParamKey.StageLevelParam, new StageDataColumn { DatFile = datFile });
 			SceneLoader.Create("Shanghai", SceneLoader.LoadType.Change);
 		}
 	}

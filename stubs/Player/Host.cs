@@ -35,14 +35,21 @@ namespace Player
 						Serialized.Fill(c, go, go == root ? scene.Lengths : null, new HashSet<Type> { c.GetType() });
 					}
 				}
-				foreach (KeyValuePair<string, object> value in scene.Values)
-				{
-					foreach (Component c in root.components)
-					{
-						c.GetType().GetField(value.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, value.Value);
-					}
-				}
+				SetValues(root, scene.Values);
+				foreach (SceneTable.Child child in scene.Children) SetValues(root.transform.FindChild(child.Path).gameObject, child.Values);
 			};
+		}
+
+		// The values the scene file gives the fields of an object's components.
+		static void SetValues(GameObject go, Dictionary<string, Func<object>> values)
+		{
+			foreach (KeyValuePair<string, Func<object>> value in values)
+			{
+				foreach (Component c in go.components)
+				{
+					c.GetType().GetField(value.Key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.SetValue(c, value.Value());
+				}
+			}
 		}
 
 		static void Make(GameObject root, SceneTable.Child child)

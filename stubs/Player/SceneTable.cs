@@ -1,10 +1,11 @@
 // The Player's scene table: each scene name the game loads, with the components on the scene's root
 // object, the children the scene file would hold (their components, whether they start active, and
 // the tweens whose end a scene's animation reports by message), the array lengths, and the values
-// the scene file gives the root's fields. A scene not listed here is reported and the run stays
+// the scene file gives their fields. A scene not listed here is reported and the run stays
 // where it is.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Obnedor;
 using UnityEngine;
 
@@ -19,7 +20,7 @@ namespace Player
 			internal Type[] Components;
 			internal Child[] Children = new Child[0];
 			internal Dictionary<string, int> Lengths = new Dictionary<string, int>();
-			internal Dictionary<string, object> Values = new Dictionary<string, object>();
+			internal Dictionary<string, Func<object>> Values = new Dictionary<string, Func<object>>();
 
 			internal Scene(params Type[] components) { Components = components; }
 		}
@@ -35,6 +36,7 @@ namespace Player
 			internal bool Enabled = true;
 			internal float Tween;
 			internal string OnFinished;
+			internal Dictionary<string, Func<object>> Values = new Dictionary<string, Func<object>>();
 
 			internal Child(string path, params Type[] components) { Path = path; Components = components; }
 		}
@@ -51,6 +53,16 @@ namespace Player
 			var names = new List<string> { "stage_bg", "ns_bg_c", "ns_bg_d", "ns_bg_sakura", "ns_bg_sea", "ns_bg_water_fall", "ns_bg_machupichu", "ns_bg_wall" };
 			for (int area = 1; area <= 12; area++) names.Add(string.Format("area_bg_{0:D2}", area));
 			return names.ToArray();
+		}
+
+		// The old stage list: one row a board layout.
+		static Child[] LayoutColumns()
+		{
+			int[] tiles = { 8, 12, 16, 48, 72, 108, 144 };
+			return tiles.Select((n, i) => new Child("column[" + i + "]", typeof(StageSelectColumn), typeof(BoxCollider))
+			{
+				Values = { { "datFile", () => Resources.Load(string.Format("Layouts/layout{0:D3}", n)) } },
+			}).ToArray();
 		}
 
 		internal static readonly Dictionary<string, Scene> Scenes = new Dictionary<string, Scene>
@@ -81,6 +93,7 @@ namespace Player
 						new Child("buttonViewAndroid") { Active = false },
 						new Child("buttonViewIOS") { Active = false },
 						new Child("titleButtons", typeof(TitleButtons)),
+						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 					},
 				}
 			},
@@ -103,6 +116,7 @@ namespace Player
 						new Child("goTouchHere/Arrow", typeof(UISprite)),
 						new Child("goTouchHere/Touch", typeof(UISprite)),
 						new Child("statusView", typeof(StageSelectStatusView)),
+						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 						new Child("statusView/areaNameViewJp", typeof(AreaNameView)) { Active = false },
 						new Child("statusView/areaNameViewUs", typeof(AreaNameView)) { Active = false },
 						new Child("statusView/crystalView/CristalFrame", typeof(UISprite)),
@@ -125,6 +139,7 @@ namespace Player
 						new Child("DrawRankUp") { Active = false },
 						new Child("ScoreActivity") { Active = false },
 						new Child("touchBlocker") { Active = false },
+						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 					},
 					Lengths = { { "effectBase", 1 }, { "gameSE", 1 }, { "ScoreStars", 3 } },
 				}
@@ -136,6 +151,7 @@ namespace Player
 						new Child("effectBase[0]", typeof(UISpriteAnimation), typeof(SpriteAnimationOnComplete)),
 						new Child("HidenCollider", typeof(BoxCollider)) { Active = false },
 						new Child("Tezumari") { Active = false },
+						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 					},
 					Lengths = { { "targetPanel", 4 }, { "effectBase", 1 }, { "gameSE", 1 } },
 				}
@@ -143,9 +159,11 @@ namespace Player
 			{ "LoadAssetBundle", new Scene(typeof(LoadAssetBundleSceneManager))
 				{
 					Children = new[] { new Child("loadAssetBundleView", typeof(LoadAssetBundleView)) },
-					Values = { { "loadAssetBundleNames", BundleNames() } },
+					Values = { { "loadAssetBundleNames", BundleNames } },
 				}
 			},
+			{ "Debug", new Scene(typeof(DebugSceneManager)) },
+			{ "OldVersionStageSelect", new Scene(typeof(OldVersionStageSelectSceneManager)) { Children = LayoutColumns() } },
 			{ "ns_bg_a_all", new Scene(typeof(ModelBgAScene)) },
 			{ "ns_bg_sakura_all", new Scene(typeof(ModelBgSakuraScene)) },
 			{ "ns_bg_d_all", new Scene(typeof(ModelBgDScene)) },

@@ -1,4 +1,4 @@
-// The one player the server stand-in keeps, and the requests it answers from that state.
+// One player of the server stand-in (one a device), and the requests it answers from that state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +27,7 @@ namespace Server
 		public string InviteCode = "LOCAL001";
 		public int InvitedCount;
 		public int Invitee;
+		public string HandoverCode;
 		public Func<DateTime> Clock = () => DateTime.Now;
 		DateTime heartSince;
 		// The last day a login bonus was drawn, and how many days in a row up to it.
@@ -45,6 +46,10 @@ namespace Server
 			new object[] { 103, "item004", 20 }, new object[] { 104, "item005", 75 },
 		};
 		public int Purchases;
+
+		public const int CrystalItem = 100;
+		public const int PieceItem = 101;
+		public readonly List<Present> Presents = new List<Present>();
 
 		// area -> the records of stages 1..k: score, freeplay, purchased
 		public readonly Dictionary<int, List<int[]>> Stages = new Dictionary<int, List<int[]>>();
@@ -95,6 +100,30 @@ namespace Server
 					Crystal += (int)item[2];
 					Purchases++;
 					return Status();
+				case "handover_code":
+					const string letters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+					HandoverCode = new string(Enumerable.Range(0, 8).Select(_ => letters[Random.Shared.Next(letters.Length)]).ToArray());
+					return new Dictionary<string, object> { ["handover_code"] = HandoverCode };
+				case "present_list":
+					NewList = 0;
+					return Keyed(Presents.Select(p => p.Entry()).ToList());
+				case "present_singlereceive":
+					string id = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(form.GetValueOrDefault("presentid") ?? "{}").GetValueOrDefault("present_id").ToString();
+					Present present = Presents.FirstOrDefault(p => p.Id.ToString() == id && p.Received == null);
+					if (present == null) throw new Refused("4130", "no such present to receive");
+					Receive(present);
+					return Status();
+				case "present_receive":
+				case "present_allreceive":
+					foreach (Present p in Presents.Where(p => p.Received == null)) Receive(p);
+					return Status();
+				case "present_history":
+					return Keyed(Presents.Where(p => p.Received != null).Select(p => p.HistoryEntry()).ToList());
+				case "present_campaignlist":
+					// No campaign runs on the stand-in.
+					return new Dictionary<string, object>();
+				case "present_registcode":
+					throw new Refused("4131", "no campaign has this code");
 				case "user_inquirycode":
 					return new Dictionary<string, object> { ["inquirycode"] = string.Format("U{0:D7}", Member) };
 				default:
@@ -239,6 +268,20 @@ namespace Server
 			else Crystal += count;
 		}
 
+		// ---- presents ----
+
+		public void GivePresent(int item, int quantity, string subject, string message)
+		{
+			Presents.Add(new Present { Id = Presents.Count + 1, Item = item, Quantity = quantity, Subject = subject, Message = message, Regist = Clock() });
+			NewList = 1;
+		}
+
+		void Receive(Present present)
+		{
+			present.Received = Clock();
+			Give(present.Item, present.Quantity);
+		}
+
 		// ---- stage_info ----
 
 		static int LastStage(int area)
@@ -294,6 +337,37 @@ namespace Server
 				else if (area == MaxArea && stage > MaxStage) MaxStage = stage;
 			}
 			return GetStage(new Dictionary<string, JsonElement> { ["area"] = p["area"] });
+		}
+	}
+
+	public sealed class Present
+	{
+		const string Time = "yyyyMMddHHmmss";
+		public int Id;
+		public int Item;
+		public int Quantity;
+		public string Subject;
+		public string Message;
+		public DateTime Regist;
+		public DateTime? Received;
+
+		// Presents of the stand-in never expire: an empty end time.
+		internal Dictionary<string, object> Entry()
+		{
+			return new Dictionary<string, object>
+			{
+				["present_id"] = Id.ToString(), ["item_id"] = Item.ToString(), ["item_type"] = "item", ["quantity"] = Quantity.ToString(),
+				["subject"] = Subject, ["message"] = Message, ["regist_time"] = Regist.ToString(Time), ["end_time"] = "",
+				["is_received"] = Received == null ? 0 : 1,
+			};
+		}
+
+		internal Dictionary<string, object> HistoryEntry()
+		{
+			return new Dictionary<string, object>
+			{
+				["id"] = Id, ["date"] = Received.Value.ToString(Time), ["message"] = Message, ["item_type"] = "item", ["item_id"] = Item.ToString(), ["quantity"] = Quantity,
+			};
 		}
 	}
 }

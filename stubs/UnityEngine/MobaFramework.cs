@@ -1,13 +1,15 @@
 // Stand-in for the developer's native framework bridge (Obnedor.MobaFramework). The API host comes
 // from the setting SHANGHAI_SERVER (e.g. http://127.0.0.1:5080/nsh); without it no base URL is
-// obtained and requests fail with the game's own not-connected error. SSL exceptions and headers are
-// not needed here. The store part knows a few crystal products and answers every purchase as not
-// paid and every restore as empty, a frame later, as the native side does; only a test's own call
-// may make it answer paid or leave a paid transaction for a restore. A paid transaction's receipt is
-// posted to the game server stand-in (f=shop_receipt), which credits the crystals.
+// obtained and requests fail with the game's own not-connected error. The only header is the
+// device's id, which the server stand-in keeps its players by. The store part knows a few crystal
+// products and answers every purchase as not paid and every restore as empty, a frame later, as the
+// native side does; only a test's own call may make it answer paid or leave a paid transaction for
+// a restore. A paid transaction's receipt is posted to the game server stand-in (f=shop_receipt),
+// which credits the crystals.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -39,9 +41,13 @@ namespace Obnedor
 		{
 		}
 
+		// The framework names the device to the game server in a header; the stand-in keeps that id in
+		// the data folder, where the native side keeps it in the keychain.
 		public static string MakeHeaders()
 		{
-			return null;
+			string file = Path.Combine(Application.persistentDataPath, "framework_id");
+			if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+			return MiniJSON.Json.Serialize(new Dictionary<string, object> { { "X-Device-Id", File.ReadAllText(file) } });
 		}
 
 		public static void Destroy()
@@ -83,7 +89,8 @@ namespace Obnedor
 			yield return null;
 			foreach (string productId in receipts)
 			{
-				yield return new WWW(GetBaseHostpath() + "/index.php?f=shop_receipt", Encoding.UTF8.GetBytes("product_id=" + Uri.EscapeDataString(productId)), null);
+				var headers = new Hashtable((IDictionary)MiniJSON.Json.Deserialize(MakeHeaders()));
+				yield return new WWW(GetBaseHostpath() + "/index.php?f=shop_receipt", Encoding.UTF8.GetBytes("product_id=" + Uri.EscapeDataString(productId)), headers);
 			}
 			if (listener != null) answer(listener);
 		}
