@@ -25,7 +25,6 @@ namespace Server
 		const string DeviceHeader = "X-Device-Id";
 		public string MaintenanceMessage { get; set; }
 		public Version MinAppVersion { get; set; } = new Version(1, 0, 0);
-		string Root;
 
 		public void Start(int port)
 		{
@@ -69,11 +68,7 @@ namespace Server
 			Dictionary<string, string> form = Form(body);
 			string code = context.Request.QueryString["f"] ?? (form.TryGetValue("f", out string f) ? f : "");
 			string reply;
-			lock (gate)
-			{
-				Root = root;
-				reply = Reply(code, context.Request.QueryString["current_appversion"], form, context.Request.Headers[DeviceHeader] ?? "");
-			}
+			lock (gate) reply = Reply(code, context.Request.QueryString["current_appversion"], form, context.Request.Headers[DeviceHeader] ?? "", root);
 			byte[] bytes = Encoding.UTF8.GetBytes(reply);
 			context.Response.ContentType = "application/json; charset=utf-8";
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -125,7 +120,7 @@ namespace Server
 			return form;
 		}
 
-		internal string Reply(string code, string appVersion, Dictionary<string, string> form, string device)
+		internal string Reply(string code, string appVersion, Dictionary<string, string> form, string device, string root)
 		{
 			var envelope = new Dictionary<string, object> { ["request"] = code };
 			if (!string.IsNullOrEmpty(MaintenanceMessage))
@@ -141,7 +136,7 @@ namespace Server
 				PlayerState player = Of(device);
 				switch (code)
 				{
-					case "resource_list": envelope["data"] = Bundles.List(Root); break;
+					case "resource_list": envelope["data"] = Bundles.List(root); break;
 					case "handover_regist": envelope["data"] = HandOver(device, form.GetValueOrDefault("handover_code")); break;
 					case "main_invite": envelope["data"] = Invite(player, form.GetValueOrDefault("invite_code")); break;
 					default: envelope["data"] = player.Handle(code, form); break;

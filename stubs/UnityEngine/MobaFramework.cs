@@ -45,9 +45,14 @@ namespace Obnedor
 		// the data folder, where the native side keeps it in the keychain.
 		public static string MakeHeaders()
 		{
+			return MiniJSON.Json.Serialize(Headers());
+		}
+
+		static Dictionary<string, object> Headers()
+		{
 			string file = Path.Combine(Application.persistentDataPath, "framework_id");
 			if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
-			return MiniJSON.Json.Serialize(new Dictionary<string, object> { { "X-Device-Id", File.ReadAllText(file) } });
+			return new Dictionary<string, object> { { "X-Device-Id", File.ReadAllText(file) } };
 		}
 
 		public static void Destroy()
@@ -89,8 +94,7 @@ namespace Obnedor
 			yield return null;
 			foreach (string productId in receipts)
 			{
-				var headers = new Hashtable((IDictionary)MiniJSON.Json.Deserialize(MakeHeaders()));
-				yield return new WWW(GetBaseHostpath() + "/index.php?f=shop_receipt", Encoding.UTF8.GetBytes("product_id=" + Uri.EscapeDataString(productId)), headers);
+				yield return new WWW(GetBaseHostpath() + "/index.php?f=shop_receipt", Encoding.UTF8.GetBytes("product_id=" + Uri.EscapeDataString(productId)), new Hashtable(Headers()));
 			}
 			if (listener != null) answer(listener);
 		}

@@ -48,7 +48,7 @@ namespace Shanghai.Tests
 
 			Runtime.All<PresentListFrame>().First().SendMessage("OnClickConfirmButton");
 			Player.Host.Wait(1f);
-			Assert.EndsWith("crystal_piece × 30", Player.Host.Find(Runtime.Popup("ConfirmPresentPopup") + "/bodyLabel").GetComponent<UILabel>().text);
+			Assert.EndsWith("crystal_piece × 30", Runtime.PopupBody("ConfirmPresentPopup"));
 			Player.Host.Send(Runtime.Popup("ConfirmPresentPopup"), "OnClickLeftButton", null);
 			Player.Host.Wait(1f);
 			Assert.Equal(30, server.Player.PieceCrystal);
@@ -82,7 +82,7 @@ namespace Shanghai.Tests
 			Player.Host.Send(Runtime.Popup("HandOverPopup"), "OnClickIssueButton", null);
 			Player.Host.Wait(1f);
 			string code = server.Player.HandoverCode;
-			Assert.Equal(code, Player.Host.Find(Runtime.Popup("HandOverPopup") + "/handOverCodeLabel").GetComponent<UILabel>().text);
+			Assert.Equal(code, Runtime.Text(Runtime.Popup("HandOverPopup") + "/handOverCodeLabel"));
 			Assert.True(UserDataUtil.GetShanghaiStatus().IsHandOvering());
 
 			SecondDevice();
@@ -90,7 +90,7 @@ namespace Shanghai.Tests
 			Type("HandOverPopup", "handOverCodeInput", "WRONG000");
 			Player.Host.Send(Runtime.Popup("ConfirmHandOverPopup"), "OnClickLeftButton", null);
 			Player.Host.Wait(2f);
-			Assert.EndsWith("4141", Player.Host.Find(Runtime.Popup("SimplePopup") + "/bodyLabel").GetComponent<UILabel>().text);
+			Assert.EndsWith("4141", Runtime.PopupBody("SimplePopup"));
 			Assert.Equal(0, UserDataUtil.GetShanghaiStatus().CrystalCnt);
 
 			Player.Host.Send(Runtime.Popup("SimplePopup"), "OnClose", null);
@@ -111,7 +111,7 @@ namespace Shanghai.Tests
 			GameServer server = Runtime.ToTitle();
 			SecondDevice();
 			Title("OnClickInviteFriendButton");
-			Assert.Equal("LOCAL002", Player.Host.Find(Runtime.Popup("InviteFriendPopup") + "/inviteCodeLabel").GetComponent<UILabel>().text);
+			Assert.Equal("LOCAL002", Runtime.Text(Runtime.Popup("InviteFriendPopup") + "/inviteCodeLabel"));
 			Player.Host.Send(Runtime.Popup("InviteFriendPopup"), "OnClickTwitterButton", null);
 			Assert.Contains("OpenURL https://twitter.com/intent/tweet", Runtime.Log.ToString());
 

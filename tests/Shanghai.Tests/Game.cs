@@ -47,7 +47,7 @@ namespace Shanghai.Tests
 			return pair;
 		}
 
-		internal static int Score { get { return int.Parse(Player.Host.Find("Shanghai/ScoreLabel").GetComponent<UILabel>().text); } }
+		internal static int Score { get { return int.Parse(Runtime.Text("Shanghai/ScoreLabel")); } }
 
 		// Whether the popup of that class is open with that child view shown.
 		internal static bool Shows(string popup, string view)

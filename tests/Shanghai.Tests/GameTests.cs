@@ -160,9 +160,9 @@ namespace Shanghai.Tests
 
 			Player.Host.Send("Shanghai", "OnClickExitButton", null);
 			Player.Host.Wait(1f);
-			string time = Player.Host.Find("Shanghai/gameTime").GetComponent<UILabel>().text;
+			string time = Runtime.Text("Shanghai/gameTime");
 			Player.Host.Wait(2f);
-			Assert.Equal(time, Player.Host.Find("Shanghai/gameTime").GetComponent<UILabel>().text);
+			Assert.Equal(time, Runtime.Text("Shanghai/gameTime"));
 			Assert.All(Scene.hdoList.Where(h => h.haiObject.isAlive), h => Assert.True(h.isFuse));
 
 			Player.Host.Pause(true);

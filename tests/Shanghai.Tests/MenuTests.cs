@@ -61,7 +61,7 @@ namespace Shanghai.Tests
 			Runtime.StartServer();
 			Runtime.Boot("OldVersionStageSelect", withServer: true);
 			Player.Host.Wait(0.5f);
-			Assert.Equal("[048]layout048", Player.Host.Find("OldVersionStageSelect/column[3]/label").GetComponent<UILabel>().text);
+			Assert.Equal("[048]layout048", Runtime.Text("OldVersionStageSelect/column[3]/label"));
 			Menu("OldVersionStageSelect/column[3]", "OnMyClick");
 			Assert.True(Runtime.WaitFor(() => Game.Scene != null && Game.Scene.sm.haiList.Count > 0));
 			Assert.Equal(48, Game.Scene.sm.haiList.Count);

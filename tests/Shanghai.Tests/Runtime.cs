@@ -120,6 +120,17 @@ namespace Shanghai.Tests
 			return "CommonManager/popupRoot/" + name + "(Clone)";
 		}
 
+		// The text of the label at that path.
+		internal static string Text(string path)
+		{
+			return Player.Host.Find(path).GetComponent<UILabel>().text;
+		}
+
+		internal static string PopupBody(string name)
+		{
+			return Text(Popup(name) + "/bodyLabel");
+		}
+
 		static void Fresh(Type type, string field, object value)
 		{
 			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);

@@ -27,11 +27,6 @@ namespace Shanghai.Tests
 			Player.Host.Wait(3f);
 		}
 
-		static string Body(string popup)
-		{
-			return Player.Host.Find(Runtime.Popup(popup) + "/bodyLabel").GetComponent<UILabel>().text;
-		}
-
 		[Fact]
 		public void AnUnpaidPurchaseWarnsAndCreditsNothing()
 		{
@@ -39,7 +34,7 @@ namespace Shanghai.Tests
 			Assert.Contains("¥500", Runtime.All<UILabel>().Select(l => l.text));
 
 			Buy("item002");
-			Assert.StartsWith("payment_on_payment_transaction_state_failed", Body("SimplePopup"));
+			Assert.StartsWith("payment_on_payment_transaction_state_failed", Runtime.PopupBody("SimplePopup"));
 			Player.Host.Send(Runtime.Popup("SimplePopup"), "OnClose", null);
 			Player.Host.Wait(1f);
 			Assert.Equal(0, server.Player.Crystal);
@@ -56,7 +51,7 @@ namespace Shanghai.Tests
 			Buy("item002");
 			Assert.True(Runtime.WaitFor(() => Player.Host.Find(Runtime.Popup("PurchaseCompletePopup")) != null));
 			Assert.Equal(8, server.Player.Crystal);
-			Assert.Equal("2 → 8", Body("PurchaseCompletePopup"));
+			Assert.Equal("2 → 8", Runtime.PopupBody("PurchaseCompletePopup"));
 			Assert.Equal(8, UserDataUtil.GetShanghaiStatus().CrystalCnt);
 		}
 
@@ -67,7 +62,7 @@ namespace Shanghai.Tests
 			MobaFramework.unfinished.Add("item003");
 			Player.Host.Send("StageSelectVer2/statusView/crystalView", "OnClickPlusButton", null);
 			Assert.True(Runtime.WaitFor(() => Player.Host.Find(Runtime.Popup("SimplePopup")) != null));
-			Assert.Equal("payment_on_restored", Body("SimplePopup"));
+			Assert.Equal("payment_on_restored", Runtime.PopupBody("SimplePopup"));
 			Assert.Equal(15, server.Player.Crystal);
 			Assert.Empty(MobaFramework.unfinished);
 
@@ -81,13 +76,13 @@ namespace Shanghai.Tests
 		{
 			GameServer server = OpenShop(s => s.Player.PieceCrystal = 5, offerWallPoints: 40);
 			ShopFrame pieces = Runtime.All<ShopFrame>().First(f => f.ShopData == null);
-			Assert.Equal("40PT", Player.Host.Find(Runtime.Popup("ShopPopup") + "/scrollView/grid/ShopFrame(Clone)/possessionCountLabel").GetComponent<UILabel>().text);
+			Assert.Equal("40PT", Runtime.Text(Runtime.Popup("ShopPopup") + "/scrollView/grid/ShopFrame(Clone)/possessionCountLabel"));
 
 			pieces.SendMessage("OnClickTradeButton");
 			Assert.True(Runtime.WaitFor(() => Player.Host.Find(Runtime.Popup("TradeCrystalPiecePopup")) != null));
 			Assert.Equal(45, server.Player.PieceCrystal);
 			Assert.Equal(0, TapjoyManager.points);
-			Assert.Equal("5 → 45", Body("TradeCrystalPiecePopup"));
+			Assert.Equal("5 → 45", Runtime.PopupBody("TradeCrystalPiecePopup"));
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace Shanghai.Tests
 			Player.Host.Wait(3f);
 			for (int round = 1; round <= 3; round++)
 			{
-				Assert.Equal(round + "/3", Player.Host.Find("Shanghai/DrawRankUpLabel").GetComponent<UILabel>().text);
+				Assert.Equal(round + "/3", Runtime.Text("Shanghai/DrawRankUpLabel"));
 				Clear();
 				Player.Host.Wait(8f);
 			}
