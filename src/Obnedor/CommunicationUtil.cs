@@ -105,6 +105,27 @@ namespace Obnedor
 		static string GetJsonDictionaryString( Dictionary<string,object> json, int depth )
 		{
 			string str = string.Empty;
+			string indent = new string( '\t', depth );
+			
+			// One line a key; a nested dictionary or list is bracketed, its entries one depth deeper.
+			foreach( KeyValuePair<string, object> pair in json )
+			{
+				Dictionary<string, object> child = pair.Value as Dictionary<string, object>;
+				IList list = pair.Value as IList;
+				if( list != null )
+				{
+					child = new Dictionary<string, object>();
+					for( int i = 0; i < list.Count; i++ ) child.Add( i.ToString(), list[i] );
+				}
+				if( child != null )
+				{
+					str += indent + pair.Key + " : [\n" + GetJsonDictionaryString( child, depth + 1 ) + indent + "]\n";
+				}
+				else
+				{
+					str += indent + pair.Key + " : " + pair.Value + "\n";
+				}
+			}
 			
 			return str;
 		}

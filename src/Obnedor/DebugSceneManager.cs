@@ -214,7 +214,7 @@ namespace Obnedor{
             {
                 FinishCommon(result);
                 Indicator.Stop();
-            }, CommunicationUtil.CreateParam(param));
+            }, new List<Dictionary<string, object>> { param });
         }
 
         private void GetStageInfo()

@@ -1876,6 +1876,9 @@ namespace Obnedor
 		}
 
 		private void NewStage() {
+			if (commonManager.bhManager.BlackHole == 4) {
+				commonManager.bhManager.BlackHole = 2;
+			}
 			isStartSkip = true;
 			StartCollider.SetActive(true);
 			RoundStart(true);

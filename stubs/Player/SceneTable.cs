@@ -43,9 +43,13 @@ namespace Player
 
 		static Child[] Icons()
 		{
-			var icons = new Child[12];
-			for (int i = 0; i < icons.Length; i++) icons[i] = new Child("AreaIcon[" + i + "]", typeof(AreaIconCotrol), typeof(UIButtonScale2));
-			return icons;
+			var icons = new List<Child>();
+			for (int i = 0; i < 12; i++)
+			{
+				icons.Add(new Child("AreaIcon[" + i + "]", typeof(AreaIconCotrol), typeof(UIButtonScale2)));
+				icons.Add(new Child("AreaIcon[" + i + "]/Lock") { Active = false });
+			}
+			return icons.ToArray();
 		}
 
 		static string[] BundleNames()
@@ -93,6 +97,7 @@ namespace Player
 						new Child("buttonViewAndroid") { Active = false },
 						new Child("buttonViewIOS") { Active = false },
 						new Child("titleButtons", typeof(TitleButtons)),
+						new Child("titleButtons/helpArrow") { Active = false },
 						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 					},
 				}
@@ -116,6 +121,10 @@ namespace Player
 						new Child("goTouchHere/Arrow", typeof(UISprite)),
 						new Child("goTouchHere/Touch", typeof(UISprite)),
 						new Child("statusView", typeof(StageSelectStatusView)),
+						new Child("statusView/levelView", typeof(LevelView)),
+						new Child("statusView/levelView/levelLabel", typeof(UILabel)) { Active = false },
+						new Child("statusView/levelView/levelNameSprite", typeof(UISprite)) { Active = false },
+						new Child("statusView/levelView/prevLevelNameSprite", typeof(UISprite)) { Active = false },
 						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 						new Child("statusView/areaNameViewJp", typeof(AreaNameView)) { Active = false },
 						new Child("statusView/areaNameViewUs", typeof(AreaNameView)) { Active = false },

@@ -1,8 +1,9 @@
 // Stand-in for the NGUI user-interface library (global namespace): widgets hold their state, tweens
 // run on simulated time and fire onFinished, UICamera's fall-through target takes the taps that hit
-// nothing, Localization.Get gives the key back (no text table), NGUITools works on the hierarchy.
+// nothing, Localization.Get reads the game's text table, NGUITools works on the hierarchy.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 // A callback, or a message to an object as a prefab's or scene's inspector wiring sends it (that
@@ -43,11 +44,26 @@ public class EventDelegate
 	}
 }
 
+// The game's text table, Resources/Localization.txt in NGUI's CSV form: a "KEY,<language>,..."
+// header, then a line a key with its text in each language. A key it lacks is given back.
 public class Localization
 {
+	static string[][] rows;
+
 	public static string language { get; set; } = "Japanese";
 
-	public static string Get(string key) { return key; }
+	public static string Get(string key)
+	{
+		if (rows == null)
+		{
+			var asset = Resources.Load("Localization") as TextAsset;
+			string text = asset == null ? "" : System.Text.Encoding.UTF8.GetString(asset.bytes);
+			rows = text.Split('\n').Select(line => line.TrimEnd('\r').Split(',')).ToArray();
+		}
+		int column = Array.IndexOf(rows[0], language);
+		string[] row = rows.FirstOrDefault(r => r[0] == key);
+		return row != null && column > 0 && column < row.Length ? row[column] : key;
+	}
 }
 
 public class UIRect : MonoBehaviour

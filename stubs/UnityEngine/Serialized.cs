@@ -68,9 +68,11 @@ namespace UnityEngine
 				{
 					if (!t.IsValueType) f.SetValue(obj, Make(t, f.Name, owner, ancestors));
 				}
-				else if (!t.IsValueType && !typeof(Object).IsAssignableFrom(t))
+				else if (!typeof(Object).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t.Namespace != "UnityEngine")
 				{
+					// A struct is filled in its boxed copy, then set back.
 					Fill(value, owner, null, ancestors);
+					if (t.IsValueType) f.SetValue(obj, value);
 				}
 			}
 		}

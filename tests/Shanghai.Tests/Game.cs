@@ -14,6 +14,24 @@ namespace Shanghai.Tests
 		// Two rows of four on one layer.
 		internal static readonly byte[] Rows = Layouts.Dat((0, 0, 0), (4, 0, 0), (8, 0, 0), (12, 0, 0), (0, 4, 0), (4, 4, 0), (8, 4, 0), (12, 4, 0));
 
+		// Two towers of two and a free pair beside them.
+		internal static readonly byte[] Towers = Layouts.Dat((0, 0, 0), (0, 0, 1), (8, 0, 0), (8, 0, 1), (16, 0, 0), (24, 0, 0));
+
+		// On the Towers board: the towers' tops made not to match, then the free pair taken; returns
+		// the tiles.
+		internal static HaiObject[] Deadlock()
+		{
+			HaiObject[] tiles = Scene.sm.haiList.ToArray();
+			var a = new HaiType(HaiTypeCategory.WAN, 1);
+			var b = new HaiType(HaiTypeCategory.WAN, 2);
+			var c = new HaiType(HaiTypeCategory.WAN, 3);
+			tiles[0].type = b; tiles[1].type = a; tiles[2].type = a; tiles[3].type = b; tiles[4].type = c; tiles[5].type = c;
+			Tap(tiles[4]);
+			Tap(tiles[5]);
+			Player.Host.Wait(2f);
+			return tiles;
+		}
+
 		// The game scene on a stage of that layout, its tiles shown; with status, the player's
 		// status loaded from the server first, as the map would have it.
 		internal static GameServer Start(byte[] layout, bool keepData = false, bool usePiece = false, bool status = false, System.Action<GameServer> setUp = null)

@@ -115,17 +115,8 @@ namespace Shanghai.Tests
 		[Fact]
 		public void ADeadlockOpensItsPopupAndUndoGoesBack()
 		{
-			// Two towers of two and a free pair beside them; the towers' tops don't match.
-			Game.Start(Layouts.Dat((0, 0, 0), (0, 0, 1), (8, 0, 0), (8, 0, 1), (16, 0, 0), (24, 0, 0)));
-			HaiObject[] tiles = Scene.sm.haiList.ToArray();
-			var a = new HaiType(HaiTypeCategory.WAN, 1);
-			var b = new HaiType(HaiTypeCategory.WAN, 2);
-			var c = new HaiType(HaiTypeCategory.WAN, 3);
-			tiles[0].type = b; tiles[1].type = a; tiles[2].type = a; tiles[3].type = b; tiles[4].type = c; tiles[5].type = c;
-
-			Game.Tap(tiles[4]);
-			Game.Tap(tiles[5]);
-			Player.Host.Wait(2f);
+			Game.Start(Game.Towers);
+			HaiObject[] tiles = Game.Deadlock();
 			Assert.True(Scene.IsDeadlocked);
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("DeadlockPopup")));
 

@@ -119,13 +119,20 @@ namespace Shanghai.Tests
 			Assert.Equal(pieces, server.Player.PieceCrystal);
 			Assert.Contains("4150", Player.Host.Dump("CommonManager/popupRoot"));
 
+			// The fifth day in a row adds 30 pieces, shown from the server's count before them.
+			Player.Host.Send(Runtime.Popup("LoginBonusPopup"), "OnClose", null);
 			server.Player.BonusDay = server.Player.Clock().Date.AddDays(-1);
 			server.Player.BonusDays = 4;
 			UserDataUtil.GetShanghaiStatus().LoginBonus = true;
 			again.Check();
 			Player.Host.Wait(1f);
 			Assert.Equal(5, server.Player.BonusDays);
-			Assert.True(server.Player.PieceCrystal >= pieces + 30);
+			Player.Host.Send(Runtime.Popup("LoginBonusPopup"), "FinishSelectHaiAnimation", null);
+			Player.Host.Wait(1f);
+			string shown = Player.Host.Dump(Runtime.Popup("ContinueLoginBonusPopup"));
+			Assert.Contains("\"×" + (server.Player.PieceCrystal - 30) + "\"\n  afterItemView", shown);
+			Assert.Contains("\"×" + server.Player.PieceCrystal + "\"", shown);
+			Assert.Equal(server.Player.PieceCrystal, UserDataUtil.GetShanghaiStatus().CrystalPieceCnt);
 		}
 	}
 }

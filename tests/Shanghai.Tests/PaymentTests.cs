@@ -38,6 +38,7 @@ namespace Shanghai.Tests
 
 			Press("OnClickRetryButton");
 			Assert.True(Game.Shows("RetryPopup", "normalStatusView"));
+			Assert.False(Game.Shows("RetryPopup", "shortageStaminaStatusView"));
 			Left("RetryPopup");
 			Assert.Equal(4, server.Player.Heart);
 			Assert.Equal(0, Game.Score);

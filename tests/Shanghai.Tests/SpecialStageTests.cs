@@ -93,6 +93,23 @@ namespace Shanghai.Tests
 		}
 
 		[Fact]
+		public void ANewBoardAfterABlackHoleDeadlockIsStillTheBlackHole()
+		{
+			Game.Start(Game.Towers);
+			BlackHoleManager bh = CommonManager.GetInstance().bhManager;
+			bh.BlackHole = 2;
+			for (int board = 1; board <= 2; board++)
+			{
+				Game.Deadlock();
+				Assert.NotNull(Player.Host.Find(Runtime.Popup("StageBHRetryWindow")));
+				Assert.Null(Player.Host.Find(Runtime.Popup("DeadlockPopup")));
+				Player.Host.Send(Runtime.Popup("StageBHRetryWindow"), "NewGame", null);
+				Player.Host.Wait(3f);
+				Assert.Equal(2, bh.BlackHole);
+			}
+		}
+
+		[Fact]
 		public void TheMiniGameRunsThirtySecondsFromTheFirstMatch()
 		{
 			Runtime.Boot("ShanghaiMini");
