@@ -647,10 +647,11 @@ namespace Obnedor
 
                         bool isOpenLast = (stageColumn.StageNum == ( ( 100 + areaOffset ) ));
                         // Clearing an area's last stage raises the clear flag only when that area
-                        // is the newest one opened; an AreaOpenCounter of 12 means the final area.
-                        if( isOpenLast && crystalIndex == ( status.AreaOpenCounter - 1 ) )
+                        // is the newest one opened: AreaOpenCounter counts the areas cleared before
+                        // it, so 11 means the final area.
+                        if( isOpenLast && crystalIndex == status.AreaOpenCounter )
                         {
-                            if( status.AreaOpenCounter == 12 )
+                            if( status.AreaOpenCounter == 11 )
                             {
                                 status.AllAreaClearFlg = true;
                             }

@@ -233,9 +233,9 @@ public class StageSelectVer2SceneManager : SceneBase
 					clear_stage_count++;
 				}
 			}
-			// The all-clear window only shows when every stage in the list is cleared; the
-			// coroutine waits here until it is closed.
-			if (clear_stage_count >= dataManager.StageData.StageList.Count) {
+			// The all-clear window only shows when every stage but the hidden extra one is
+			// cleared; the coroutine waits here until it is closed.
+			if (clear_stage_count >= dataManager.StageData.StageList.Count - 1) {
 				// 全クリ演出
 				var isFinished = false;
 				var allclear = ObnedorTools.CreateFromResourcePrefabInParent<UIWindow>("Prefabs/UI/AllClear", commonManager.popupRoot.gameObject);

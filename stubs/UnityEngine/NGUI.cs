@@ -127,6 +127,14 @@ public class UIRoot : MonoBehaviour
 {
 }
 
+// A button whose click sends the messages its inspector wiring gives (a prefab description's "send").
+public class UIButton : MonoBehaviour
+{
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	void OnClick() { EventDelegate.Execute(onClick); }
+}
+
 public class UICamera : MonoBehaviour
 {
 	public static GameObject fallThrough;

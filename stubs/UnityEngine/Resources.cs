@@ -6,7 +6,8 @@
 //               "components": [ { "type": "<Component class>", "fields": { <fields> },
 //                                 "enabled": false, "send": "<child/path>:<Method>" } ],
 //               "children": [ <prefab>, ... ] }
-//     ("send", on a tween: the message its end sends to that object of the prefab, "" its root)
+//     ("send", on a tween or a UIButton: the message its end or its click sends to that object of
+//     the prefab, "" its root)
 //     <fields>: "field": value, where a value is a number, a bool, a string (also an enum member's
 //     name), [x, y(, z)] for a Vector2/Vector3, [r, g, b(, a)] for a Color, a list for an array or a
 //     List<>, { "resource": "<path>" } for another resource, { "ref": "<child/path>" } for an object
@@ -99,7 +100,7 @@ namespace UnityEngine
 					{
 						string[] to = send.GetString().Split(':');
 						GameObject target = to[0] == "" ? root : root.transform.FindChild(to[0]).gameObject;
-						((UITweener)c).onFinished.Add(new EventDelegate(target, to[1]));
+						(c is UIButton button ? button.onClick : ((UITweener)c).onFinished).Add(new EventDelegate(target, to[1]));
 					}
 				}
 				return root;

@@ -34,12 +34,12 @@ namespace Shanghai.Tests
 
 		// The game scene on a stage of that layout, its tiles shown; with status, the player's
 		// status loaded from the server first, as the map would have it.
-		internal static GameServer Start(byte[] layout, bool keepData = false, bool usePiece = false, bool status = false, System.Action<GameServer> setUp = null)
+		internal static GameServer Start(byte[] layout, bool keepData = false, bool usePiece = false, bool status = false, System.Action<GameServer> setUp = null, int stageNum = 1, bool rankUp = false)
 		{
 			GameServer server = Runtime.StartServer();
 			setUp?.Invoke(server);
 			Runtime.Boot("Shanghai", withServer: true, keepData: keepData);
-			var stage = new StageDataColumn { StageNum = 1, DatFile = new TextAsset(layout) { name = "test" }, RandomNum = 1, StageLevel = 1 };
+			var stage = new StageDataColumn { StageNum = stageNum, DatFile = new TextAsset(layout) { name = "test" }, RandomNum = 1, StageLevel = 1, isRankUp = rankUp };
 			CommonManager commonManager = CommonManager.GetInstance();
 			if (status) CommunicationUtil.CallGetMainStatus(null);
 			commonManager.nextSceneParm[NextSceneParamKey.StageLevelParam] = stage;
@@ -63,6 +63,16 @@ namespace Shanghai.Tests
 			Tap(pair[1]);
 			Player.Host.Wait(0.2f);
 			return pair;
+		}
+
+		// Closes the clear popup and the result popup, and waits for the map.
+		internal static void CloseClear()
+		{
+			Player.Host.Send(Runtime.Popup("NormalStageClearPopup"), "OnClose", null);
+			Player.Host.Wait(0.5f);
+			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
+			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
+			Xunit.Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "StageSelectVer2"));
 		}
 
 		internal static int Score { get { return int.Parse(Runtime.Text("Shanghai/ScoreLabel")); } }

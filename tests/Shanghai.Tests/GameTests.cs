@@ -48,12 +48,7 @@ namespace Shanghai.Tests
 			Assert.Equal(1, server.Player.MaxStage);
 			Assert.True(UserDataUtil.GetDataManager().StageData.StageList[0].isCleared);
 
-			Player.Host.Send(Runtime.Popup("NormalStageClearPopup"), "OnClose", null);
-			Player.Host.Wait(0.5f);
-			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
-			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
-			Player.Host.Wait(1.5f);
-			Assert.Contains("LoadLevel(\"StageSelectVer2\")", Log);
+			Game.CloseClear();
 
 			// The map plays the clear: stage 1's sphere turns cleared and the next one current.
 			Player.Host.Wait(4f);

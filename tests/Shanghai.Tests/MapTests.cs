@@ -99,6 +99,31 @@ namespace Shanghai.Tests
 		}
 
 		[Fact]
+		public void ClearingTheAreasLastStageBringsTheAllClearWindowAndTheArrow()
+		{
+			// Area 1 cleared to stage 104 on the server and in the save file; its last stage played.
+			GameServer server = Game.Start(Game.Rows, status: true, stageNum: 105, rankUp: true, setUp: s =>
+			{
+				s.Player.MaxStage = 104;
+				s.Player.Stages[1] = Enumerable.Range(0, 104).Select(_ => new[] { 4200, 0, 0 }).ToList();
+			});
+			Renvotor.DebugTool.UnlockStage(1, 104);
+			UserDataUtil.GetDataManager().SetStage(SELECTED_AREA.MOUSE);
+			for (int i = 0; i < 4; i++) Game.TakePair();
+			Player.Host.Wait(1.5f);
+			Game.CloseClear();
+			Player.Host.Wait(2f);
+			Assert.Equal(105, server.Player.MaxStage);
+			Assert.NotNull(Player.Host.Find(Runtime.Popup("AllClear")));
+			Assert.False(Player.Host.Find("StageSelectVer2/areaArrow").activeSelf);
+
+			Player.Host.Click(Runtime.Popup("AllClear") + "/closeButton");
+			Player.Host.Wait(1f);
+			Assert.Null(Player.Host.Find(Runtime.Popup("AllClear")));
+			Assert.True(Player.Host.Find("StageSelectVer2/areaArrow").activeSelf);
+		}
+
+		[Fact]
 		public void TheLoginBonusIsDrawnOnceADay()
 		{
 			GameServer server = Runtime.ToMap(loginBonus: true);

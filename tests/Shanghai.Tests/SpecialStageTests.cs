@@ -82,11 +82,7 @@ namespace Shanghai.Tests
 			Assert.Contains("LoadLevelAdditive(\"ns_bg_bh_all\")", Log);
 			Clear();
 			Player.Host.Wait(2f);
-			Player.Host.Send(Runtime.Popup("NormalStageClearPopup"), "OnClose", null);
-			Player.Host.Wait(0.5f);
-			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
-			Player.Host.Send(Runtime.Popup("ClearResultPopup"), "OnClose", null);
-			Assert.True(Runtime.WaitFor(() => Player.Host.Scene == "StageSelectVer2"));
+			Game.CloseClear();
 			Player.Host.Wait(1f);
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("StageBHClearWindow")));
 			Assert.Equal(0, bh.BlackHole);
