@@ -115,17 +115,33 @@ namespace Player
 			return go;
 		}
 
-		// A tap as NGUI delivers it: OnPress(true), then a frame later OnPress(false) and OnClick.
+		// A tap as NGUI delivers it: OnPress(true), then a frame later OnPress(false) and OnClick, to
+		// the object whose collider it lands on (the object's own, else the first below it; none, the
+		// object itself), and not at all where that collider is off. A tap on nothing goes to the
+		// open popup whose background takes it, else to the fall-through object.
 		public static void Click(string path)
 		{
-			GameObject go = path == null ? UICamera.fallThrough : Target(path);
+			GameObject go = path == null ? TopPopup() ?? UICamera.fallThrough : Target(path);
 			if (go == null) return;
+			Collider collider = path == null ? null : go.GetComponent<Collider>() ?? go.GetComponentsInChildren<Collider>().FirstOrDefault();
+			if (collider != null && !collider.enabled)
+			{
+				Console.WriteLine("[Player] the collider of " + collider.gameObject.name + " is off: the tap is not delivered");
+				return;
+			}
+			if (collider != null) go = collider.gameObject;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			Engine.Step();
 			if (!go) return;
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			Engine.Step();
+		}
+
+		static GameObject TopPopup()
+		{
+			var root = (Obnedor.PopupRoot)UnityEngine.Object.FindObjectOfType(typeof(Obnedor.PopupRoot));
+			return root == null ? null : root.transform.children.LastOrDefault(child => child.gameObject.activeSelf)?.gameObject;
 		}
 
 		public static void Send(string path, string method, string arg)
@@ -160,6 +176,7 @@ namespace Player
 			foreach (UIWidget w in go.GetComponents<UIWidget>())
 			{
 				if (w.Shown != null) sb.Append(' ').Append(w.Shown);
+				if (w.color.r != 1f || w.color.g != 1f || w.color.b != 1f) sb.Append(" colour ").Append(w.color);
 			}
 			sb.AppendLine();
 			foreach (Transform child in go.transform.children) Dump(child.gameObject, depth + 1, sb);

@@ -129,8 +129,15 @@ namespace Server
 				envelope["maintenance"] = new Dictionary<string, object> { ["mode"] = 1, ["message"] = MaintenanceMessage };
 				return JsonSerializer.Serialize(envelope);
 			}
-			bool current = Version.TryParse(appVersion, out Version v) && v >= MinAppVersion;
+			// The store bridge's receipts carry no app version.
+			bool current = appVersion == null || Version.TryParse(appVersion, out Version v) && v >= MinAppVersion;
 			envelope["app_version_result"] = current ? "ok" : "ng";
+			if (!current)
+			{
+				// An outdated app is only told so: its request changes nothing.
+				envelope["response"] = "2000";
+				return JsonSerializer.Serialize(envelope);
+			}
 			try
 			{
 				PlayerState player = Of(device);
