@@ -10,7 +10,7 @@ namespace Obnedor
 	/// </summary>
 	public class LoginBonusManager
 	{
-		private const string ITEM_CRYSTAL_PIECE = "101";
+		public const string ITEM_CRYSTAL_PIECE = "101";
 
 		public void Check()
 		{

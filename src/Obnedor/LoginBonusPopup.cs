@@ -41,12 +41,11 @@ namespace Obnedor
 		public void FinishSelectHaiAnimation()
 		{
 			toDayItemView.ShowHitIcon();
-			// The drawn item is counted in (101 crystal pieces, else crystals), so the
-			// consecutive-days bonus shows the counts before and after it; the reload then brings
-			// the server's counts.
+			// The drawn item is counted in, so the consecutive-days bonus shows the counts before
+			// and after it; the reload then brings the server's counts.
 			MainLoginBonus.Data hit = mainLoginBonus.GetHitData();
 			ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
-			if (hit.item == "101") { status.CrystalPieceCnt += hit.num; } else { status.CrystalCnt += hit.num; }
+			if (hit.item == LoginBonusManager.ITEM_CRYSTAL_PIECE) { status.CrystalPieceCnt += hit.num; } else { status.CrystalCnt += hit.num; }
 			if (mainLoginBonus.ContinueItemNum > 0) {
 				ContinueLoginBonusPopup popup = PopupUtil.CreatePopup<ContinueLoginBonusPopup>();
 				popup.MainLoginBonus = mainLoginBonus;

@@ -68,7 +68,7 @@ namespace UnityEngine
 				{
 					if (!t.IsValueType) f.SetValue(obj, Make(t, f.Name, owner, ancestors));
 				}
-				else if (!typeof(Object).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t.Namespace != "UnityEngine")
+				else if (!typeof(Object).IsAssignableFrom(t) && (!t.IsValueType || !t.IsPrimitive && !t.IsEnum && t.Namespace != "UnityEngine"))
 				{
 					// A struct is filled in its boxed copy, then set back.
 					Fill(value, owner, null, ancestors);
