@@ -69,6 +69,9 @@ namespace Player
 			}).ToArray();
 		}
 
+		// The line effect a pair taken plays: a sprite-animation prefab, copied and never run itself.
+		static object LineEffects() { return new[] { (GameObject)Resources.Load("Prefabs/Effect/Effect03") }; }
+
 		internal static readonly Dictionary<string, Scene> Scenes = new Dictionary<string, Scene>
 		{
 			{ "TheFirstDownload", new Scene(typeof(TheFirstDownload)) },
@@ -138,7 +141,6 @@ namespace Player
 				{
 					Children = new[]
 					{
-						new Child("effectBase[0]", typeof(UISpriteAnimation), typeof(SpriteAnimationOnComplete)),
 						new Child("crystalPieceView", typeof(CrystalPieceView)) { Active = false },
 						new Child("crystalPieceView/CristalFrame", typeof(UISprite)),
 						new Child("unlockButtonSprite", typeof(UISprite), typeof(BoxCollider)),
@@ -150,19 +152,20 @@ namespace Player
 						new Child("touchBlocker") { Active = false },
 						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 					},
-					Lengths = { { "effectBase", 1 }, { "gameSE", 1 }, { "ScoreStars", 3 } },
+					Lengths = { { "gameSE", 1 }, { "ScoreStars", 3 } },
+					Values = { { "effectBase", LineEffects } },
 				}
 			},
 			{ "ShanghaiMini", new Scene(typeof(ShanghaiMiniSceneManager))
 				{
 					Children = new[]
 					{
-						new Child("effectBase[0]", typeof(UISpriteAnimation), typeof(SpriteAnimationOnComplete)),
 						new Child("HidenCollider", typeof(BoxCollider)) { Active = false },
 						new Child("Tezumari") { Active = false },
 						new Child("commonMenuButton", typeof(CommonMenuButton), typeof(BoxCollider)),
 					},
-					Lengths = { { "targetPanel", 4 }, { "effectBase", 1 }, { "gameSE", 1 } },
+					Lengths = { { "targetPanel", 4 }, { "gameSE", 1 } },
+					Values = { { "effectBase", LineEffects } },
 				}
 			},
 			{ "LoadAssetBundle", new Scene(typeof(LoadAssetBundleSceneManager))

@@ -43,6 +43,7 @@ namespace Shanghai.Tests
 			Assert.Equal(expected, Game.Score);
 
 			Player.Host.Wait(1.5f);
+			Assert.Empty(Runtime.All<SpriteAnimationOnComplete>());
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("NormalStageClearPopup")));
 			Assert.Equal(expected, server.Player.Stages[1][0][0]);
 			Assert.Equal(1, server.Player.MaxStage);
