@@ -74,7 +74,7 @@ public class APICallMainStatus :APICall {
 		if(dictionary == null)yield break;
 		
 		//	Check Daily Wing
-		int gain_daily_wing = ObnedorTools.ToInt( dictionary["gain_daily_wing"] );
+		int gain_daily_wing = dictionary.ContainsKey( "gain_daily_wing" ) ? ObnedorTools.ToInt( dictionary["gain_daily_wing"] ) : 0;
 		if( gain_daily_wing!=0 ){
 			string gDate = string.Empty;
 			if( dictionary.ContainsKey( "last_charge_time") ){

@@ -127,6 +127,7 @@ namespace Obnedor
             for (int i = 1; i <= 12; i++)
             {
                 bool isFinish = false;
+                bool isError = false;
 
                 var dic = new Dictionary<string, object>() { { "area", i }, };
 
@@ -142,7 +143,7 @@ namespace Obnedor
                     catch (ArgumentException)
                     {
                         // Any code except 2000 offers a retry that restarts the whole loop from
-                        // area 1.
+                        // area 1 in a new coroutine, and this one ends.
                         if (result.responseCode != "2000")
                         {
                             PopupUtil.CommunicationError(result, true, () =>
@@ -150,6 +151,7 @@ namespace Obnedor
                                 StartCoroutine(SendStageInfo());
                             });
                             Indicator.Stop();
+                            isError = true;
                         }
                         else
                         {
@@ -165,6 +167,11 @@ namespace Obnedor
                 while (!isFinish)
                 {
                     yield return new WaitForSeconds(0);
+                }
+
+                if (isError)
+                {
+                    yield break;
                 }
 
                 if (isForceFinish)

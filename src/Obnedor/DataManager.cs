@@ -461,6 +461,7 @@ namespace Obnedor
             for( int i = 1; i <= maxStage; ++i )
             {
                 bool isFinish = false;
+                bool isError = false;
 
                 var param = new Dictionary<string, object>()
                 {
@@ -483,17 +484,22 @@ namespace Obnedor
                         {
                             PopupUtil.CommunicationError( result , true,
                                 () => StartCoroutine( SendStageInfo( maxStage, callback ) ) );
+                            isError = true;
                         }
                     },
                     method: "set",
                     param: CommunicationUtil.CreateParam( param ) );
 
-                while( !isFinish )
+                while( !isFinish && !isError )
                 {
                     // Waits a frame at a time until the callback sets isFinish; if the request
-                    // fails, this coroutine keeps polling forever while a retry coroutine runs
-                    // alongside it.
+                    // fails, this coroutine ends and the retry runs in a new one.
                     yield return new WaitForSeconds( 0 );
+                }
+
+                if( isError )
+                {
+                    yield break;
                 }
 
             }// for

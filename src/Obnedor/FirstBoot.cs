@@ -225,6 +225,7 @@ namespace Obnedor
                 if (score == -1 || score == 0) { score = 1; }
 
                 bool isFinish = false;
+                bool isError = false;
                 var param = new Dictionary<string, object> {
                     { "area", 1 },
                     { "stage", i },
@@ -250,10 +251,12 @@ namespace Obnedor
                             StartCoroutine(SendStageInfo(i, end, callback, addExp, addCrystalPiece));
                         });
                         Indicator.Stop();
+                        isError = true; // the retry runs in a new coroutine
                     }
                 }, "set", CommunicationUtil.CreateParam(param));
 
-                while (!isFinish) yield return new WaitForSeconds(0f); // 通信完了待ち
+                while (!isFinish && !isError) yield return new WaitForSeconds(0f); // 通信完了待ち
+                if (isError) yield break;
             }
             // 第二エリアが解放された場合
             // フラグを変更する

@@ -45,14 +45,13 @@ namespace Obnedor {
         private void FinishCommunication() {
             Indicator.Stop();
             ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
-            // On the InitFlg path, FirstBoot runs before the logo. The flag is set straight away,
-            // but the skip label only appears when PlayAnimation runs.
+            // On the InitFlg path, FirstBoot runs before the logo, and taps are held back until
+            // its callback runs PlayAnimation.
             if (status.InitFlg) {
                 FirstBoot first = GetComponent<FirstBoot>();
                 first.Boot(() => { 
                     //　スマホ引き継ぎ初回起動時の処理
                     PlayAnimation(); });
-                this.isFinishCommunication = true;
             } else {
                 // On the other path, every tutorial is marked finished.
                 PlayerPrefsManager.SetAllFinishTutorial(true);
@@ -178,6 +177,7 @@ namespace Obnedor {
             {
                 bool isFinish = false;
                 bool isForceFinish = false;
+                bool isError = false;
                 Dictionary<string, object> param = new Dictionary<string, object>
                 {
                     {"area", i+1}
@@ -207,14 +207,14 @@ namespace Obnedor {
                     }
                     catch (System.ArgumentException)
                     {
-                        // On a non-success response the popup retries from the first area.
-                        // isFinish stays false, so this coroutine keeps waiting and a retry starts
-                        // a second one.
+                        // On a non-success response the popup retries from the first area in a
+                        // new coroutine, and this one ends.
                         if (result.responseCode != "2000") {
                             PopupUtil.CommunicationError(result, true,
                                                          () => { this.StartCoroutine(this.SendStageInfo(maxArea)); },
                                                          string.Empty);
                             Indicator.Stop();
+                            isError = true;
                         }
                         else
                         {
@@ -226,7 +226,8 @@ namespace Obnedor {
                     }
                 }, "get", CommunicationUtil.CreateParam(param));
 
-                while (!isFinish) { yield return new WaitForSeconds(0); }
+                while (!isFinish && !isError) { yield return new WaitForSeconds(0); }
+                if (isError) { yield break; }
                 if (isForceFinish) { break; }
             }
 

@@ -286,9 +286,9 @@ public class MFRequest : MonoBehaviour
         yield return StartCoroutine(SendRequestInternal(request_code, request_parm, mode));
         Debug.Log("-SH-:MFRequest SendRequestInternal out");
 
-		// These are exact comparisons. Retries start only when errorType is exactly one of these
-		// flags. A combination such as SunServer|InvalidJSON is not retried.
-		if(requestData.errorType == MFRequestErrorType.SunServer || requestData.errorType == MFRequestErrorType.Http || requestData.errorType == MFRequestErrorType.NotConnect)
+		// Retries start when errorType holds one of these flags, so a timeout (Abort|Http) and an
+		// invalid reply (SunServer|InvalidJSON) are retried too.
+		if((requestData.errorType & (MFRequestErrorType.SunServer | MFRequestErrorType.Http | MFRequestErrorType.NotConnect)) != 0)
 		{
             Debug.Log("-SH-:MFRequest autoRetry");
 
@@ -296,10 +296,12 @@ public class MFRequest : MonoBehaviour
 			while(isAutoRetry)
 			{
 				//リトライの条件（コモンエラー（雛形が提供する一般的なエラー）、TimeOut、通信回線切れ）
-				if(requestData.errorType == MFRequestErrorType.SunServer)
+				if((requestData.errorType & MFRequestErrorType.SunServer) != 0)
                 {
                     //サーバから帰ってこない系のエラーは別のリトライを行う
-                    if (requestData.responseCode.canResend && (retryCount < MaxRetryCount || requestData.responseCode.isWait))
+                    // A reply without a response code counts as an empty code.
+                    MFResponseCode responseCode = requestData.responseCode ?? new MFResponseCode(null);
+                    if (responseCode.canResend && (retryCount < MaxRetryCount || responseCode.isWait))
                     {
                         // Only codes that do not start with '5' are resent. isWait is always
                         // false, so the MaxRetryCount limit always applies.
@@ -320,7 +322,7 @@ public class MFRequest : MonoBehaviour
                     }
 
 				}
-				else if(requestData.errorType == MFRequestErrorType.Http || requestData.errorType == MFRequestErrorType.NotConnect)
+				else if((requestData.errorType & (MFRequestErrorType.Http | MFRequestErrorType.NotConnect)) != 0)
 				{
 					if(retryCount < MaxRetryCount)
 					{
@@ -599,7 +601,7 @@ public class MFRequest : MonoBehaviour
         else
         {
             // A missing request or response key fails validation, unless code 5103 or a
-            // maintenance block sets no_error back to true further down.
+            // maintenance block with a non-zero mode sets no_error back to true further down.
             no_error = false;
         }
 
@@ -661,8 +663,12 @@ public class MFRequest : MonoBehaviour
 			{
                 requestData.maintenanceMessage = maintenance["message"].ToString();
 			}
-            // Any maintenance block makes the reply valid, even without request or response keys.
-            no_error = true;
+            // A maintenance block with a non-zero mode makes the reply valid, even without request
+            // or response keys.
+            if(requestData.maintenanceMode != 0)
+            {
+                no_error = true;
+            }
         }
 
         //リクエストフック

@@ -130,14 +130,13 @@ namespace Obnedor
             // produce the same order.
             System.Random random = new System.Random();
 
-            // Each step swaps a random slot with slot 0; this reorders the list but does not give
-            // every order an equal chance.
+            // Each step swaps slot i with a random slot from i on, so every order is equally likely.
             for (int i = 0; i < list.Count; i++)
             {
-                int ri = random.Next(list.Count);
+                int ri = random.Next(i, list.Count);
                 var tmp = list[ri];
-                list[ri] = list[0];
-                list[0] = tmp;
+                list[ri] = list[i];
+                list[i] = tmp;
             }
         }// ShuffleList()
 

@@ -146,6 +146,11 @@ namespace Obnedor
 					state = State.FailedInitialize;
 				}
 			}
+			else if (isCheckProductList)
+			{
+				// The store's product list was got by an earlier run.
+				state = State.Initialized;
+			}
 			DeviceConsole.Log("-OZ-:MobaFramework.GetProductList finished");
 			// Failure ends the coroutine with itemList untouched, so items from an earlier run
 			// stay in the list.
@@ -169,6 +174,7 @@ namespace Obnedor
 				DeviceConsole.Log("-OZ-:shop_list change to Dictionary");
 				Dictionary<string, object> list = ObnedorTools.ToSimpleDictionary(req.requestData.data);
 				DeviceConsole.Log("-OZ-:shop_list changed complete");
+				itemList.Clear();
 
 				//--- MobaFrameworkの値をshop_listで上書きし、リストを作成
 				foreach (var dic in list.Values)

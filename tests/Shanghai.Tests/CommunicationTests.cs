@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using Obnedor;
 using Server;
 using Xunit;
@@ -62,6 +65,38 @@ namespace Shanghai.Tests
 			result = MainStatus();
 			Assert.Equal(MFRequestErrorType.Maintenance, result.errorType);
 			Assert.Equal("back at 15:00", result.errorMessage);
+		}
+
+		// A reply that is not the game's envelope is sent again: one that is no JSON, and one whose
+		// maintenance block is off and that has no response code.
+		[Fact]
+		public void AnInvalidReplyIsSentAgain()
+		{
+			const string valid = "{\"request\":\"main_status\",\"response\":\"2000\",\"app_version_result\":\"ok\",\"data\":{}}";
+			foreach (string invalid in new[] { "<html>busy</html>", "{\"request\":\"main_status\",\"maintenance\":{\"mode\":0}}" })
+			{
+				using (var server = new HttpListener())
+				{
+					Runtime.StartServer();
+					Runtime.StopServer();
+					server.Prefixes.Add("http://127.0.0.1:" + Runtime.Port + "/");
+					server.Start();
+					Task.Run(() =>
+					{
+						foreach (string reply in new[] { invalid, valid })
+						{
+							HttpListenerContext context = server.GetContext();
+							context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(reply));
+							context.Response.Close();
+						}
+					});
+					// No scene: the requests are the test's own.
+					Runtime.Boot("none", withServer: true);
+					MFRequestData result = MainStatus();
+					Assert.Equal(MFRequestErrorType.Non, result.errorType);
+					Assert.Equal("2000", result.responseCode.Code);
+				}
+			}
 		}
 
 		// The boot scene, with the common manager that owns the connection: the requests here are

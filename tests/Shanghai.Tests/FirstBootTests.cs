@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Obnedor;
 using Server;
 using UnityEngine;
@@ -36,10 +37,14 @@ namespace Shanghai.Tests
 			Assert.True(Runtime.WaitFor(() => Player.Host.Find(Runtime.Popup("SimplePopup")) != null));
 			Assert.Contains("popup_info_title", Player.Host.Dump(Runtime.Popup("SimplePopup")));
 			Assert.Equal(0, PlayerPrefsManager.GetPurchaseStage());
+			// A tap that hits nothing skips nothing while the first boot runs.
+			Player.Host.Send("Logo", "OnClick", null);
+			Assert.False(Player.Host.Find("Logo/trademark").activeSelf);
 
 			Player.Host.Send(Runtime.Popup("SimplePopup"), "OnClose", null);
 			Player.Host.Wait(0.5f);
 			Assert.True(Player.Host.Find("Logo/skipLabel").activeSelf);
+			Assert.NotNull(Player.Host.Find("Logo/logoTween"));
 		}
 
 		[Fact]
@@ -53,7 +58,15 @@ namespace Shanghai.Tests
 			Assert.True(Runtime.WaitFor(() => Player.Host.Find(Runtime.Popup("SimpleTwoButtonPopup")) != null));
 			Assert.Contains("popup_hand_over_game_data_title", Player.Host.Dump(Runtime.Popup("SimpleTwoButtonPopup")));
 
+			// The status sent after the three stages fails once: the logo waits for the retry.
 			Player.Host.Send(Runtime.Popup("SimpleTwoButtonPopup"), "OnClickLeftButton", null);
+			while (server.Player.MaxStage < 3) Player.Host.Wait(1f / 30);
+			server.MaintenanceMessage = "back soon";
+			Assert.True(Runtime.WaitFor(() => Runtime.All<SimplePopup>().Any(p => p.Title == "maintenance")));
+			Player.Host.Wait(1f);
+			Assert.False(Player.Host.Find("Logo/skipLabel").activeSelf);
+			server.MaintenanceMessage = null;
+			Player.Host.Send(Runtime.Popup("SimplePopup"), "OnClose", null);
 			Assert.True(Runtime.WaitFor(() => Player.Host.Find("Logo/skipLabel").activeSelf));
 			Assert.Equal(3, server.Player.Stages[1].Count);
 			Assert.Equal(3, server.Player.MaxStage);

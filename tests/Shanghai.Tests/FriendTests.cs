@@ -98,7 +98,14 @@ namespace Shanghai.Tests
 			Player.Host.Wait(1f);
 			Type("HandOverPopup", "handOverCodeInput", code);
 			Player.Host.Send(Runtime.Popup("ConfirmHandOverPopup"), "OnClickLeftButton", null);
-			Assert.True(Runtime.WaitFor(() => Player.Host.Find(Runtime.Popup("SimplePopup")) != null));
+			// The stage info after the registration fails: one error, no completion until the retry.
+			server.MaintenanceMessage = "back soon";
+			Player.Host.Wait(3f);
+			Assert.Single(Runtime.All<SimplePopup>(), p => p.Title == "maintenance");
+			Assert.DoesNotContain("popup_complete_hand_over_title", Player.Host.Dump("CommonManager/popupRoot"));
+			server.MaintenanceMessage = null;
+			Player.Host.Send(Runtime.Popup("SimplePopup"), "OnClose", null);
+			Assert.True(Runtime.WaitFor(() => Player.Host.Dump("CommonManager/popupRoot").Contains("popup_complete_hand_over_title")));
 			Assert.Equal(7, UserDataUtil.GetShanghaiStatus().CrystalCnt);
 			List<StageDataColumn> stages = UserDataUtil.GetDataManager().StageData.StageList;
 			Assert.Equal(new[] { 5000, 4000 }, stages.Take(2).Select(s => s.bestScore));

@@ -32,6 +32,12 @@ namespace Shanghai.Tests
 		{
 			GameServer server = OpenShop();
 			Assert.Contains("¥500", Runtime.All<UILabel>().Select(l => l.text));
+			// A second product check lists the products again, once each.
+			PaymentManager payment = Runtime.All<PaymentManager>().Single();
+			payment.StartCoroutine(payment.CheckProduct());
+			Player.Host.Wait(1f);
+			Assert.Equal(PaymentManager.State.Initialized, payment.state);
+			Assert.Equal(5, payment.itemList.Count);
 
 			Buy("item002");
 			Assert.StartsWith("payment_on_payment_transaction_state_failed", Runtime.PopupBody("SimplePopup"));
