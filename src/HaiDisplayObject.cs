@@ -384,10 +384,9 @@ public class HaiDisplayObject : MonoBehaviour
 			}
 			tweencount -= 1;
 		}, true).Exec);
-		// Ends at once and clears isAnimate without waiting for the tweens.
+		// Waits for the tweens before clearing isAnimate.
 		while(tweencount > 0) {
-			isAnimate = false;
-			yield break;
+			yield return null;
 		}
 		isAnimate = false;
 	}

@@ -18,7 +18,7 @@ public class ObjectRotation : MonoBehaviour
     {
         for (int i = 0; i < mesh.Length; i++)
         {
-            mesh[i].transform.Rotate(new Vector3(0,speed[i],0),Time.deltaTime);
+            mesh[i].transform.Rotate(new Vector3(0,1,0),speed[i] * Time.deltaTime);
         }
     }
 }

@@ -76,7 +76,7 @@ namespace Obnedor
         {
             while (true)
             {
-                countUpExp += (int)(ADD_EXP_GAUGE * Time.deltaTime);
+                countUpExp += Mathf.Max(1, (int)(ADD_EXP_GAUGE * Time.deltaTime));
 
                 if (countUpExp >= levelView.NextLevelNeedExp && !levelView.IsMaxLevel)
                 {

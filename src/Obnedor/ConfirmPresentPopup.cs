@@ -55,11 +55,11 @@ namespace Obnedor
             string remainingDay = Localization.Get("indefinite");
             if (!string.IsNullOrEmpty(Present.endTime))
             {
-                DateTime regTime = DateTime.ParseExact(Present.registTime, "yyyyMMddHHmmss", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+                DateTime now = CommonManager.GetInstance().CurrentTimeManager.DateTime;
                 DateTime endTime = DateTime.ParseExact(Present.endTime, "yyyyMMddHHmmss", System.Globalization.DateTimeFormatInfo.InvariantInfo);
-                // Length is end minus registration, not time left from now, rounded up; e.g. 2.1
-                // days shows as 3.
-                TimeSpan span = endTime - regTime;
+                // The time left from the server's current time, rounded up; e.g. 2.1 days shows
+                // as 3.
+                TimeSpan span = endTime - now;
                 remainingDay = string.Format(Localization.Get("remaining_day"), Mathf.Ceil((float)span.TotalDays));
             }
             return string.Format("[ {0} ]\n\n{1}\n\n{2} × {3}",

@@ -8,12 +8,9 @@ public class ConsumeStaminaEffect : MonoBehaviour {
 	UnityEngine.GameObject[] frontStaminaIcons;
 
 	public bool IsActive {set{UpdateView(value);}}
-	/// <summary>
-	/// The isActive argument is not read; every icon is switched on.
-	/// </summary>
 	public void UpdateView (bool isActive) {
 		foreach (GameObject stamina in frontStaminaIcons) {
-			stamina.SetActive(true);
+			stamina.SetActive(isActive);
 		}
 	}
 

@@ -54,7 +54,7 @@ namespace Obnedor
                 // The outgoing name is copied into the prev widget before the new one is set, so
                 // the level-name animation can cross-fade from it.
                 prevLevelNameSprite.spriteName = levelNameSprite.spriteName;
-                levelNameSprite.MakePixelPerfect();
+                prevLevelNameSprite.MakePixelPerfect();
             }
             else
             {

@@ -43,11 +43,11 @@ namespace Obnedor
 
             if (!string.IsNullOrEmpty(Present.endTime))
             {
-                // Both times must be yyyyMMddHHmmss strings; any other format throws. The span
-                // runs from registration to end, not from now.
-                DateTime registPresentTime = System.DateTime.ParseExact(Present.registTime, "yyyyMMddHHmmss", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+                // The end time must be a yyyyMMddHHmmss string; any other format throws. The span
+                // runs from the server's current time to the end.
+                DateTime now = CommonManager.GetInstance().CurrentTimeManager.DateTime;
                 DateTime endPresentTime = System.DateTime.ParseExact(Present.endTime, "yyyyMMddHHmmss", System.Globalization.DateTimeFormatInfo.InvariantInfo);
-                TimeSpan remainingPresentTime = endPresentTime - registPresentTime;
+                TimeSpan remainingPresentTime = endPresentTime - now;
                 // Partial days round up. For example, 2.1 days shows as 3.
                 dateLabel.text = string.Format(Localization.Get("remaining_day"), Mathf.Ceil((float)remainingPresentTime.TotalDays));
             }

@@ -374,6 +374,7 @@ namespace Obnedor
                 {
                     MainStatus data = new MainStatus(result);
                     ss.SetMainStatus(data);
+                    // The stamina payment keeps the indicator it shows until its own reply.
                     SendHeartPayment();
                 }
                 catch (ArgumentException)
@@ -383,9 +384,8 @@ namespace Obnedor
                         isPushButton = false;
                     });
 
+                    Indicator.Stop();
                 }
-
-                Indicator.Stop();
             }, CommunicationUtil.CreateParam(parameter));
         }
     }

@@ -547,7 +547,7 @@ namespace Obnedor
             {
                 foreach (HaiDisplayObject hdo in hdoList)
                 {
-                    if(hdo.isHint && hdo.haiObject.isAlive && hdo.haiObject.type.ID == hdo.haiObject.type.ID)
+                    if(hdo.isHint && hdo.haiObject.isAlive && hdo.haiObject.type.ID == gettable.type.ID)
                     {
                         cnt++;
                     }
@@ -1121,12 +1121,15 @@ namespace Obnedor
             HidenCollider.SetActive(true);
         }
         /// <summary>
-        /// Costs one retry and replays the same layout (newMat false). With BlackHole 4 it becomes
-        /// 2, which picks the hard music.
+        /// Costs one retry, none when unlimited, and replays the same layout (newMat false). With
+        /// BlackHole 4 it becomes 2, which picks the hard music.
         /// </summary>
         void RetryStage()
         {
-            stageRetryCnt--;
+            if (stageRetryCnt != 4)
+            {
+                stageRetryCnt--;
+            }
             if (commonManager.bhManager.BlackHole == 4)
             {
                 commonManager.bhManager.BlackHole = 2;

@@ -1070,7 +1070,7 @@ namespace Obnedor
 			foreach (HaiDisplayObject targetObject in hdoList) {
 				if ( targetObject.isHint &&
 				     targetObject.haiObject.isAlive &&
-				     targetObject.haiObject.type.ID == targetObject.haiObject.type.ID
+				     targetObject.haiObject.type.ID == gettable.type.ID
 				) {
 					pairedCount++;
 				}

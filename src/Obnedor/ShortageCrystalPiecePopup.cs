@@ -148,9 +148,9 @@ namespace Obnedor
                 }
                 catch (ArgumentException)
                 {
-                    // isPushButton stays set after a failure here, so the left button does nothing
-                    // until this popup is reopened.
+                    // The left button is unlocked so the player can try again.
                     PopupUtil.CommunicationError(result, false);
+                    isPushButton = false;
                 }
 
                 Indicator.Stop();

@@ -126,7 +126,7 @@ public class StageSelectVer2SceneManager : SceneBase
 				bhManager.saveDate = date;
 				bhManager.Counter = 3;
 				bhManager.BlackHole = 1;
-				bhPanel.SetActive (false);
+				bhPanel.SetActive (true);
 			}
 		} else {
 			bhPanel.SetActive (false);

@@ -94,6 +94,9 @@ namespace Obnedor
                         BossDataColumn.Add(sdc.Clone() as StageDataColumn);
                     }
                 }
+                // The columns are copies, so the loaded boss data is no longer needed.
+                Object.Destroy(stagemanager.gameObject);
+                Object.Destroy(sd);
                 if (BossDataColumn.Count > 0)
                 {
                     // The copy is marked cleared with Mode 0 before it goes to the popup.

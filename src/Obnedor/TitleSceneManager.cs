@@ -35,7 +35,8 @@ public class TitleSceneManager : SceneBase
         
         ShanghaiStatus ss = UserDataUtil.GetShanghaiStatus();
         // The touch blocker stays on until the new-present popup is closed, which
-        // OpenNewPresentPopup handles.
+        // OpenNewPresentPopup handles; FinishDirection turns it off when that popup does not
+        // open.
         if (ss.NewList && !ss.IsHandOvering() && ObnedorTools.isSystemLanguageJapanese()) {
             touchBlocker.gameObject.SetActive(true);
         }
@@ -69,9 +70,11 @@ public class TitleSceneManager : SceneBase
                 OpenPushHelpPopup();
                 titleButtons.ShowHelpArrow();
             }
+            touchBlocker.gameObject.SetActive(false);
             return;
         }
         if (isPushHelp) {
+            touchBlocker.gameObject.SetActive(false);
             OpenPushHelpPopup();
             titleButtons.ShowHelpArrow();
             // The push-help flag is cleared so the popup shows only once.

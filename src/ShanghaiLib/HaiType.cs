@@ -62,8 +62,8 @@ namespace ShanghaiLib
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			// Equals casts obj to HaiType and compares through ==, which reads ID from both sides.
-			return (this == (HaiType)obj);
+			// Anything that is not a HaiType, null included, is not equal.
+			return (this == (obj as HaiType));
 		}
 
 		/// <summary>
@@ -89,6 +89,10 @@ namespace ShanghaiLib
 		/// </summary>
 		public static bool operator ==(HaiType x, HaiType y)
 		{
+			if ((object)x == null || (object)y == null)
+			{
+				return ((object)x == (object)y);
+			}
 			return (x.ID == y.ID);
 		}
 
@@ -97,7 +101,7 @@ namespace ShanghaiLib
 		/// </summary>
 		public static bool operator !=(HaiType x, HaiType y)
 		{
-			return !(x.ID == y.ID);
+			return !(x == y);
 		}
 
 	}

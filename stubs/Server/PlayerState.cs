@@ -349,15 +349,16 @@ namespace Server
 		public string Subject;
 		public string Message;
 		public DateTime Regist;
+		public DateTime? End;
 		public DateTime? Received;
 
-		// Presents of the stand-in never expire: an empty end time.
+		// Without an end the present never expires: an empty end time.
 		internal Dictionary<string, object> Entry()
 		{
 			return new Dictionary<string, object>
 			{
 				["present_id"] = Id.ToString(), ["item_id"] = Item.ToString(), ["item_type"] = "item", ["quantity"] = Quantity.ToString(),
-				["subject"] = Subject, ["message"] = Message, ["regist_time"] = Regist.ToString(Time), ["end_time"] = "",
+				["subject"] = Subject, ["message"] = Message, ["regist_time"] = Regist.ToString(Time), ["end_time"] = End?.ToString(Time) ?? "",
 				["is_received"] = Received == null ? 0 : 1,
 			};
 		}

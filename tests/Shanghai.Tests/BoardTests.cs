@@ -70,6 +70,17 @@ namespace Shanghai.Tests
 		}
 
 		[Fact]
+		public void TileTypesAreEqualByFaceAndNeverToNullOrAnotherKind()
+		{
+			var type = new HaiType(HaiTypeCategory.WAN, 1);
+			Assert.True(type == new HaiType(HaiTypeCategory.WAN, 1));
+			Assert.False(type == null);
+			Assert.True(null != type);
+			Assert.False(type.Equals(null));
+			Assert.False(type.Equals("WAN 1"));
+		}
+
+		[Fact]
 		public void TheSameSeedBuildsTheSameBoard()
 		{
 			ShanghaiManager first = Built(Layouts.Pyramid48(), out int seed);

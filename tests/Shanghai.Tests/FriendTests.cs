@@ -41,13 +41,18 @@ namespace Shanghai.Tests
 			{
 				s.Player.GivePresent(PlayerState.PieceItem, 30, "Gift", "For you");
 				s.Player.GivePresent(PlayerState.CrystalItem, 2, "Gift", "And this");
+				s.Player.Presents[0].Regist = s.Player.Clock().AddDays(-5);
+				s.Player.Presents[0].End = s.Player.Clock().AddDays(2.5);
 			});
 			Title("OnClickPresentButton");
 			Assert.Equal(2, Runtime.All<PresentListFrame>().Count());
+			// The days left count from now.
+			Assert.Contains("\"残り3日\"", Player.Host.Dump(Runtime.Popup("PresentListPopup")));
 			Assert.Equal(0, server.Player.NewList);
 
 			Runtime.All<PresentListFrame>().First().SendMessage("OnClickConfirmButton");
 			Player.Host.Wait(1f);
+			Assert.StartsWith("[ 残り3日 ]", Runtime.PopupBody("ConfirmPresentPopup"));
 			Assert.EndsWith("crystal_piece × 30", Runtime.PopupBody("ConfirmPresentPopup"));
 			Player.Host.Send(Runtime.Popup("ConfirmPresentPopup"), "OnClickLeftButton", null);
 			Player.Host.Wait(1f);

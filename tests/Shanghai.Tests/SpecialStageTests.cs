@@ -56,6 +56,7 @@ namespace Shanghai.Tests
 			CommonManager commonManager = CommonManager.GetInstance();
 			BlackHoleManager bh = commonManager.bhManager;
 			Assert.Equal(1, bh.BlackHole);
+			Assert.True(Player.Host.Find("StageSelectVer2/bhPanel").activeSelf);
 			int stageNum = bh.BlackHoleStageData.StageNum, stacking = bh.BlackHoleStageData.StackingCount;
 
 			// The first time the how-to comes first, and closing it opens the selection.

@@ -45,10 +45,12 @@ namespace Shanghai.Tests
 			Runtime.ToTitle(server => server.Player.NewList = 1);
 			Assert.Contains("popup_new_present_title", Player.Host.Dump("CommonManager/popupRoot"));
 
-			Runtime.ToTitle(null, () => PlayerPrefsManager.SetPushHelpFlg(true));
+			// With a new present too: the push help shows and the touches are let through.
+			Runtime.ToTitle(server => server.Player.NewList = 1, () => PlayerPrefsManager.SetPushHelpFlg(true));
 			string screen = Player.Host.Dump("CommonManager/popupRoot");
 			Assert.Contains("popup_push_help_title", screen);
 			Assert.False(PlayerPrefsManager.IsPushHelp());
+			Assert.False(Player.Host.Find("Title/touchBlocker").activeSelf);
 
 			Runtime.ToTitle(null, () => PlayerPrefsManager.SetExecuteHandoverCode("AB12CD34"));
 			Assert.NotNull(Player.Host.Find(Runtime.Popup("HandOveringPopup")));
