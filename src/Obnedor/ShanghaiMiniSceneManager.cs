@@ -1126,7 +1126,7 @@ namespace Obnedor
         /// </summary>
         void RetryStage()
         {
-            if (stageRetryCnt != 4)
+            if (!IsInfiniteStageRetryCount())
             {
                 stageRetryCnt--;
             }

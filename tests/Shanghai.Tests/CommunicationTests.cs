@@ -77,10 +77,10 @@ namespace Shanghai.Tests
 			{
 				using (var server = new HttpListener())
 				{
-					Runtime.StartServer();
-					Runtime.StopServer();
-					server.Prefixes.Add("http://127.0.0.1:" + Runtime.Port + "/");
+					string address = "http://127.0.0.1:" + Runtime.FreePort();
+					server.Prefixes.Add(address + "/");
 					server.Start();
+					Environment.SetEnvironmentVariable("SHANGHAI_SERVER", address + "/nsh");
 					Task.Run(() =>
 					{
 						foreach (string reply in new[] { invalid, valid })

@@ -60,7 +60,7 @@ namespace Shanghai.Tests
 
 			// The status sent after the three stages fails once: the logo waits for the retry.
 			Player.Host.Send(Runtime.Popup("SimpleTwoButtonPopup"), "OnClickLeftButton", null);
-			while (server.Player.MaxStage < 3) Player.Host.Wait(1f / 30);
+			Assert.True(Runtime.WaitFor(() => server.Player.MaxStage == 3, step: 1f / 30));
 			server.MaintenanceMessage = "back soon";
 			Assert.True(Runtime.WaitFor(() => Runtime.All<SimplePopup>().Any(p => p.Title == "maintenance")));
 			Player.Host.Wait(1f);

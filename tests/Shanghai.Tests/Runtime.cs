@@ -20,18 +20,21 @@ namespace Shanghai.Tests
 		internal static GameServer StartServer(bool samePort = false)
 		{
 			running?.Stop();
-			int port = Port;
-			if (!samePort)
-			{
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				Port = port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-			}
+			int port = samePort ? Port : (Port = FreePort());
 			running = new GameServer();
 			running.Start(port);
 			Environment.SetEnvironmentVariable("SHANGHAI_SERVER", "http://127.0.0.1:" + port + "/nsh");
 			return running;
+		}
+
+		// A loopback port that nothing listens on now.
+		internal static int FreePort()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
 		}
 
 		internal static void StopServer()
@@ -107,10 +110,11 @@ namespace Shanghai.Tests
 			return System.Linq.Enumerable.SelectMany(UnityEngine.Engine.SceneObjects(), go => go.GetComponents<T>());
 		}
 
-		// Runs frames until the condition holds, for at most the given simulated seconds.
-		internal static bool WaitFor(Func<bool> condition, float seconds = 10f)
+		// Runs frames until the condition holds, checking it every step, for at most the given
+		// simulated seconds.
+		internal static bool WaitFor(Func<bool> condition, float seconds = 10f, float step = 0.1f)
 		{
-			for (float t = 0; t < seconds && !condition(); t += 0.1f) Player.Host.Wait(0.1f);
+			for (float t = 0; t < seconds && !condition(); t += step) Player.Host.Wait(step);
 			return condition();
 		}
 
