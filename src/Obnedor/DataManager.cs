@@ -108,11 +108,10 @@ namespace Obnedor
         {
             get
             {
-                // With no stage data this returns 1 rather than 0, which differs from the loop's
-                // own count for an empty list.
+                // With no stage data no stage is cleared.
                 if (StageData == null)
                 {
-                    return 1;
+                    return 0;
                 }
 
                 int num = 0;
