@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J45: requests go through CommunicationUtil to the server stand-in and come back parsed, or
+	// Requests go through CommunicationUtil to the server stand-in and come back parsed, or
 	// with the game's own error type.
 	public class CommunicationTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J3: first boot on a fresh server player, taking over an old single-file save, and restoring
+	// First boot on a fresh server player, taking over an old single-file save, and restoring
 	// bought stages.
 	public class FirstBootTests
 	{

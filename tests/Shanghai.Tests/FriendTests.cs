@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J35-J37: presents, the handover code, invites; two devices are two data folders on one server.
+	// Presents, the handover code, invites; two devices are two data folders on one server.
 	public class FriendTests
 	{
 		static void Title(string handler)

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J11-J15, J19, J20, J22, J23, J5: the game scene on small layouts, played by taps on free tiles.
+	// The game scene on small layouts, played by taps on free tiles.
 	public class GameTests
 	{
 		static string Log { get { return Runtime.Log.ToString(); } }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J2: the Logo scene syncs with the server, plays the logo and the trademark, and goes to Title.
+	// The Logo scene syncs with the server, plays the logo and the trademark, and goes to Title.
 	public class LogoTests
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J7-J10, J33, J34: the map, its status bar, area select, starting a stage, stamina, login bonus.
+	// The map, its status bar, area select, starting a stage, stamina, login bonus.
 	public class MapTests
 	{
 		static string Log { get { return Runtime.Log.ToString(); } }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J26, J27: the options menu and its 3D switch; J43, J44: the developer's scenes.
+	// The options menu and its 3D switch, and the developer's scenes.
 	public class MenuTests
 	{
 		static void Menu(string path, string handler)

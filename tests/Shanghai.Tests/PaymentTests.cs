@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J16-J18, J32: retry, the unlimited item, crystal-piece payments and trades.
+	// Retry, the unlimited item, crystal-piece payments and trades.
 	public class PaymentTests
 	{
 		static ShanghaiSceneManager Scene { get { return Game.Scene; } }

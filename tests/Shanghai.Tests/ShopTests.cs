@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J29-J31, J6: the shop, purchase restore, the offer wall's points, the asset-bundle download.
+	// The shop, purchase restore, the offer wall's points, the asset-bundle download.
 	public class ShopTests
 	{
 		// The map's crystal "+" opens the shop; it lists once the store and shop_list are merged.

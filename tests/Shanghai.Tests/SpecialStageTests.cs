@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J21, J39, J24, J25: boss stages and their story, the black-hole daily stage, the mini game.
+	// Boss stages and their story, the black-hole daily stage, the mini game.
 	public class SpecialStageTests
 	{
 		static string Log { get { return Runtime.Log.ToString(); } }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Shanghai.Tests
 {
-	// J4, J28, J38, J42 on the Title scene, reached from Logo as the game reaches it.
+	// The Title scene, its help page, news and debug tool, reached from Logo as the game reaches it.
 	public class TitleTests
 	{
 		static string Log { get { return Runtime.Log.ToString(); } }
