@@ -124,7 +124,7 @@ namespace Obnedor
             int updateAreaCount = 0;
             bool isForceFinish = false;
             //エリア数分取得を行う。area=[1:12]
-            for (int i = 1; i <= 12; i++)
+            for (int i = 1; i <= Consts.CHINESE_ZODIAC_COUNT; i++)
             {
                 bool isFinish = false;
                 bool isError = false;
@@ -201,7 +201,7 @@ namespace Obnedor
         {
             DataManager dataManager = UserDataUtil.GetDataManager();
             // Zero-based bit index: i = 0 gives flag 1, i = 11 gives flag 2048, matching 12 areas.
-            for (int i = start; i < 12; i++)
+            for (int i = start; i < Consts.CHINESE_ZODIAC_COUNT; i++)
             {
                 SELECTED_AREA area = (SELECTED_AREA)(1 << i);
                 dataManager.DeleteLocalStageFile(area);

@@ -75,7 +75,7 @@ namespace Obnedor
 
 		private void PushObjects(){
 			// Five children named Texture1 to Texture5 are expected.
-			for(int i=0; i<5; i++){
+			for(int i=0; i<Consts.AREA_CONSTELLATION_COUNT; i++){
 				GameObject obj = transform.FindChild("Texture" + (i+1)).gameObject;
 				constellations.Add(obj);
 			}

@@ -648,9 +648,9 @@ namespace Obnedor
                         int crystalIndex = StageDataUtil.GetConstellationIndex( status.CurrentArea );
                         // The MOUSE area has 105 stages and every other area has 100, so its last
                         // stage is 105.
-                        int areaOffset = status.CurrentArea == SELECTED_AREA.MOUSE ? 5 : 0;
+                        int areaOffset = status.CurrentArea == SELECTED_AREA.MOUSE ? Consts.EXTRA_MOUSE_AREA_STAGE_COUNT : 0;
 
-                        bool isOpenLast = (stageColumn.StageNum == ( ( 100 + areaOffset ) ));
+                        bool isOpenLast = (stageColumn.StageNum == ( ( Consts.AREA_STAGE_COUNT + areaOffset ) ));
                         // Clearing an area's last stage raises the clear flag only when that area
                         // is the newest one opened: AreaOpenCounter counts the areas cleared before
                         // it, so 11 means the final area.
@@ -923,7 +923,7 @@ namespace Obnedor
             ShStatus.LevelPoint = 0;
 
             // 全生物圏のデータを調整
-            for( int i = 1; i <= 12; ++i )
+            for( int i = 1; i <= Consts.CHINESE_ZODIAC_COUNT; ++i )
             {
                 // SELECTED_AREA values are bit flags, one per area: area 1 is 1, area 2 is 2, area
                 // 3 is 4, and so on.
@@ -934,11 +934,11 @@ namespace Obnedor
 
                 var levels = new Dictionary<string, object>();
 
-                var maxStage = 100;
+                var maxStage = Consts.AREA_STAGE_COUNT;
 
                 if( i == 1 )
                 {
-                    maxStage += 5;
+                    maxStage += Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
                 }
                 int clearedStage = 0;
                 // Areas before the target are fully cleared, the target area is cleared up to the
@@ -988,11 +988,11 @@ namespace Obnedor
             // given stage is the target area's last stage.
             ShStatus.AreaOpenCounter = area - 1;
 
-            var tmpMaxStage = 100;
+            var tmpMaxStage = Consts.AREA_STAGE_COUNT;
 
             if( area == 1 )
             {
-                tmpMaxStage += 5;
+                tmpMaxStage += Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
             }
 
             if( stage == tmpMaxStage )
@@ -1007,7 +1007,7 @@ namespace Obnedor
         /// </summary>
         public void DeleteLocalStageFiles(){
 
-			for (int stageIndex = 0; stageIndex < 12; stageIndex++) 
+			for (int stageIndex = 0; stageIndex < Consts.CHINESE_ZODIAC_COUNT; stageIndex++) 
 			{
 				// Visits the same 12 flag values as UnlockStage.
 				var saveDataType = (SELECTED_AREA)(1 << stageIndex);

@@ -437,8 +437,8 @@ namespace Obnedor
             {
                 //確認ダイアログを表示しないの場合
                 ShanghaiStatus shanghaiStatus = UserDataUtil.GetShanghaiStatus();
-                // Retry with pieces needs at least 30 when the confirmation is turned off.
-                if (shanghaiStatus.CrystalPieceCnt >= 30)
+                // Retry with pieces needs a retry's cost when the confirmation is turned off.
+                if (shanghaiStatus.CrystalPieceCnt >= Consts.NEED_RETRY_CRYSTAL_PIECE)
                 {
                     //所持かけら数が30個以上ある場合はやり直し確認ポップアップを開く
                     OnCloseFinish = () =>

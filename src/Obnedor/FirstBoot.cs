@@ -194,7 +194,7 @@ namespace Obnedor
                     int purchaseStage = 0;
                     if (stageRestore.StageNo > 0)
                     {
-                        purchaseStage = (20 * stageRestore.StageNo) + 5;
+                        purchaseStage = (Consts.CONSTELLATION_STAGE_COUNT * stageRestore.StageNo) + Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
                     }
                     PlayerPrefsManager.SetPurchaseStage(purchaseStage);
                     UnlockStage(stageRestore, callback);

@@ -79,10 +79,10 @@ namespace Obnedor
             }
             else
             {
-                // A retry count of 4 is handled on its own everywhere here. At that count the
+                // The infinite retry count is handled on its own everywhere here. At that count the
                 // normal view shows even without stamina, the left button retries without paying,
                 // and the unlock button does nothing.
-                if (stageRetryCnt == 4)
+                if (stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
                 {
                     viewType = ViewType.Normal;
                 }
@@ -95,9 +95,9 @@ namespace Obnedor
             {
                 ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
 
-                // Needs both the PlayerPrefs flag and at least 30 pieces. The 30 matches the cost
-                // shown in the piece view's body text.
-                bool isEnbleUseCrystalPiece = PlayerPrefsManager.IsDisableUseCrystalPiecePopup() && status.CrystalPieceCnt >= 30;
+                // Needs both the PlayerPrefs flag and the pieces a retry costs, the cost shown in the
+                // piece view's body text.
+                bool isEnbleUseCrystalPiece = PlayerPrefsManager.IsDisableUseCrystalPiecePopup() && status.CrystalPieceCnt >= Consts.NEED_RETRY_CRYSTAL_PIECE;
 
                 // The piece view replaces the stamina-based view only when the scene has no retry
                 // left.
@@ -177,7 +177,7 @@ namespace Obnedor
                 case ViewType.Normal:
                     normalStatusView.SetActive(true);
                     normalBodyLabel.text = Localization.Get("popup_retry_body_normal_0");
-                    if (stageRetryCnt != 4)
+                    if (stageRetryCnt != Consts.INFINITE_STAGE_RETRY_COUNT)
                     {
                         normalBodyLabel.text += ("\n" + Localization.Get("popup_retry_body_normal_1"));
                     }
@@ -187,15 +187,14 @@ namespace Obnedor
                     break;
                 case ViewType.UseCrystalPiece:
                     useCrystalPieceView.SetActive(true);
-                    // The 30 filled into the text matches the piece threshold in Start.
-                    useCrystalPieceLabel.text = string.Format("{0}\n{1}", string.Format(Localization.Get("popup_retry_body_normal_2"), 30), Localization.Get("popup_retry_body_use_crystal_piece"));
+                    useCrystalPieceLabel.text = string.Format("{0}\n{1}", string.Format(Localization.Get("popup_retry_body_normal_2"), Consts.NEED_RETRY_CRYSTAL_PIECE), Localization.Get("popup_retry_body_use_crystal_piece"));
                     break;
             }
 
         }
 
         /// <summary>
-        /// Outside retry count 4, stamina pays for the retry. With no stamina, one crystal is paid
+        /// Outside the infinite retry count, stamina pays for the retry. With no stamina, one crystal is paid
         /// first. With no crystal, the shop opens. With DebugTool.IS_COMMUNICATION off, no payment
         /// is sent, so the button stays locked.
         /// </summary>
@@ -211,7 +210,7 @@ namespace Obnedor
             {
                 case ViewType.Normal:
                 case ViewType.ShortageStamina:
-                    if (scene.StageRetryCnt != 4)
+                    if (scene.StageRetryCnt != Consts.INFINITE_STAGE_RETRY_COUNT)
                     {
                         if (UserDataUtil.IsSufficientStamina(1) == false)
                         {
@@ -259,7 +258,7 @@ namespace Obnedor
 
         private void OnClickUnlockButton()
         {
-            if (stageRetryCnt == 4)
+            if (stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
             {
                 return;
             }

@@ -39,10 +39,11 @@ namespace Obnedor
         public HaiDisplayObject selectedHaiObject { get; private set; }
 
         /// <summary>
-        /// 4 means unlimited retries, undos and hints (see IsInfiniteStageRetryCount). Values below
-        /// 4 count retries left, and RetryStage lowers it by one.
+        /// Consts.INFINITE_STAGE_RETRY_COUNT means unlimited retries, undos and hints (see
+        /// IsInfiniteStageRetryCount). Values below it count retries left, and RetryStage lowers
+        /// it by one.
         /// </summary>
-        int stageRetryCnt = 3;
+        int stageRetryCnt = Consts.MAX_STAGE_RETRY_COUNT;
         //hai select flag
         private bool isRoundStarted = false;
         private bool isHaiSelectable = false;
@@ -889,8 +890,8 @@ namespace Obnedor
                 pair.hai2.Respone();
                 this.shManager.updateSelectable();
                 #region 不具合Fix← 無限回数のとき、Undoカウントを加算させない
-                // With unlimited retries (4) the counter is not increased.
-                if (stageRetryCnt < 4)
+                // With unlimited retries the counter is not increased.
+                if (stageRetryCnt < Consts.INFINITE_STAGE_RETRY_COUNT)
                 {
                     undoNum++;
                 }
@@ -961,7 +962,7 @@ namespace Obnedor
         {
             ShanghaiStatus ShStatus = UserDataUtil.GetShanghaiStatus();
 
-            if(stageRetryCnt == 4)
+            if(stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
             {
                 undoNum = retryNum = 0;
             }
@@ -987,7 +988,7 @@ namespace Obnedor
         {
             get
             {
-                if (stageRetryCnt == 4)
+                if (stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
                 {
                     return maxUndoNum + 1;
                 }
@@ -1000,9 +1001,9 @@ namespace Obnedor
         {
             get
             {
-                if (stageRetryCnt == 4)
+                if (stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
                 {
-                    return 4;
+                    return Consts.INFINITE_STAGE_RETRY_COUNT;
                 }
                 return this.maxRetryNum - retryNum;
             }
@@ -1160,7 +1161,7 @@ namespace Obnedor
             ShanghaiStatus ShStatus = UserDataUtil.GetShanghaiStatus();
             #region 不具合Fix← undoとretryカウントが増える不具合(retryStageの方の関数だけが呼ばれるとき、UndoCountにも Retryが適応されるため)
             // With unlimited retries the used count is not increased.
-            if (stageRetryCnt != 4)
+            if (stageRetryCnt != Consts.INFINITE_STAGE_RETRY_COUNT)
             {
                 retryNum++;
             }
@@ -1263,7 +1264,7 @@ namespace Obnedor
 
         private bool IsInfiniteStageRetryCount()
         {
-            return stageRetryCnt == 4;
+            return stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT;
         }
     }
 }

@@ -313,7 +313,7 @@ namespace Obnedor
 			if (!isPlayedTutorial) {
 				OnInfiniteStageRetryCount();//チュートリアルの時は無限で
             } else {
-				this.StageRetryCnt = 3;
+				this.StageRetryCnt = Consts.MAX_STAGE_RETRY_COUNT;
 			}
 
 			UpdateButtonLabel();
@@ -568,17 +568,17 @@ namespace Obnedor
 					ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
 						int areaIndex = StageDataUtil.GetConstellationIndex(status.CurrentArea);
 
-						int totalStageNum = (areaIndex * 100);
+						int totalStageNum = (areaIndex * Consts.AREA_STAGE_COUNT);
 						if (status.CurrentArea > SELECTED_AREA.CAT) {
-							totalStageNum += 5;
+							totalStageNum += Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
 						}
 
 						int stageNum = stageData.StageNum + totalStageNum - 1;
 						if (status.CurrentArea == SELECTED_AREA.MOUSE) {
-							stageNum = Mathf.Max (stageNum - 5, 0);
+							stageNum = Mathf.Max (stageNum - Consts.EXTRA_MOUSE_AREA_STAGE_COUNT, 0);
 						}
 						if (isEnable3d) {
-							loader = SceneLoader.Create (sceneURLs [stageNum / 20 % sceneURLs.Length], SceneLoader.LoadType.Additive);
+							loader = SceneLoader.Create (sceneURLs [stageNum / Consts.CONSTELLATION_STAGE_COUNT % sceneURLs.Length], SceneLoader.LoadType.Additive);
 							loader.onFinished += () => {
 								modelBg = ObnedorTools.FindObject<ModelBgSceneBase> ();
 								if (modelBg != null) {
@@ -603,7 +603,7 @@ namespace Obnedor
 						} else {
 							// bgTextures has 9 entries but the index wraps at sceneURLs.Length
 							// (8), so the last entry is never chosen.
-							string assetURL = bgTextures [stageNum / 20 % sceneURLs.Length];
+							string assetURL = bgTextures [stageNum / Consts.CONSTELLATION_STAGE_COUNT % sceneURLs.Length];
 							if (assetURL == "stage_bg_a") {
 									background.mainTexture = stage_bg_a;
 							} else {
@@ -1236,7 +1236,7 @@ namespace Obnedor
 				
 
 			DataManager dataManager = UserDataUtil.GetDataManager();
-			if (dataManager.CurrentArea != SELECTED_AREA.MOUSE || stageData.StageNum > 5) {
+			if (dataManager.CurrentArea != SELECTED_AREA.MOUSE || stageData.StageNum > Consts.EXTRA_MOUSE_AREA_STAGE_COUNT) {
 				return;
 			}
 
@@ -1403,7 +1403,7 @@ namespace Obnedor
 					bool uswRetryPopup = PlayerPrefsManager.IsDisableUseCrystalPiecePopup();
 					if (uswRetryPopup) {
 						ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
-						if (status.CrystalPieceCnt >= 30) {
+						if (status.CrystalPieceCnt >= Consts.NEED_RETRY_CRYSTAL_PIECE) {
 							OpenRetryUseCrystalPiecePopup();
 						} else {
 							OpenShortageCrystalPiecePopup(MainGameMenu.ButtonType.Retry);

@@ -117,12 +117,12 @@ namespace Obnedor
 			// 3.
 			if (mainStatus.MaxArea == 1)
 			{
-				val = 5;
+				val = Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
 			}
 
 			counter = Mathf.Max(mainStatus.MaxArea - 1, 0);
 
-			if (mainStatus.MaxStage == 100 + val)
+			if (mainStatus.MaxStage == Consts.AREA_STAGE_COUNT + val)
 			{
 				counter += 1;
 			}

@@ -93,13 +93,13 @@ namespace Obnedor
             if( dataManager.CurrentArea == SELECTED_AREA.MOUSE)
             {
                 // ネズミ番の場合は６～１００を扱うため、ボスの番号を変更する。
-                addStageNum = 5;
+                addStageNum = Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
             }
 
             // Boss stages are 20, 40, 60, 80 and 100, or 25, 45, 65, 85 and 105 in the MOUSE area.
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < Consts.AREA_CONSTELLATION_COUNT; ++i)
             {
-                int bossNum = 20 + (20 * i) + addStageNum;
+                int bossNum = Consts.CONSTELLATION_STAGE_COUNT + (Consts.CONSTELLATION_STAGE_COUNT * i) + addStageNum;
                 if (stageNum == bossNum) { return true; }
             }
 
@@ -115,12 +115,12 @@ namespace Obnedor
             if (dataManager.CurrentArea == SELECTED_AREA.MOUSE)
             {
                 // ネズミ番の場合は６～１００を扱うため、ボスの番号を変更する。
-                addStageNum = 5;
+                addStageNum = Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
             }
 
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < Consts.AREA_CONSTELLATION_COUNT; ++i)
             {
-                int bossNum = 20 + (20 * i) + addStageNum;
+                int bossNum = Consts.CONSTELLATION_STAGE_COUNT + (Consts.CONSTELLATION_STAGE_COUNT * i) + addStageNum;
                 // Any multiple of 5 below the last boss counts, including the boss numbers
                 // themselves. For example, 20 and 95 both return true.
                 for (int j = 0, limit = (bossNum / 5) - 1; j < limit; ++j)
@@ -146,12 +146,12 @@ namespace Obnedor
             if( area == SELECTED_AREA.MOUSE)
             {
                 // ネズミ番の場合は６～１００を扱うため、ボスの番号を変更する。
-                addStageNum = 5;
+                addStageNum = Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
             }
 
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < Consts.AREA_CONSTELLATION_COUNT; ++i)
             {
-                int bossNum = 20 + (20 * i) + addStageNum;
+                int bossNum = Consts.CONSTELLATION_STAGE_COUNT + (Consts.CONSTELLATION_STAGE_COUNT * i) + addStageNum;
                 // Stage 21 gives 1 and stage 40 gives 1. Anything above the fifth boss falls back
                 // to 4.
                 if (stageNum <= bossNum) { return i; }
@@ -179,12 +179,12 @@ namespace Obnedor
             if( dataManager.CurrentArea == SELECTED_AREA.MOUSE )
             {
                 // ネズミ番の場合は６～１００を扱うため、ボスの番号を変更する。
-                addStageNum = 5;
+                addStageNum = Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
             }
 
             for (int i = 0; i < deactiveSphereColorTable.Length; ++i)
             {
-                int bossNum = 20 + (20 * i) + addStageNum;
+                int bossNum = Consts.CONSTELLATION_STAGE_COUNT + (Consts.CONSTELLATION_STAGE_COUNT * i) + addStageNum;
                 if (stageNum <= bossNum)
                 {
                     return deactiveSphereColorTable[i];
@@ -229,7 +229,7 @@ namespace Obnedor
         public static int GetConstellationIndex(SELECTED_AREA selectArea)
         {
             int currentAreaIndex = 0;
-            for (int i = 0; i < 12; ++i)
+            for (int i = 0; i < Consts.CHINESE_ZODIAC_COUNT; ++i)
             {
                 // Treats SELECTED_AREA as bit flags, where area i has the value 1<<i. An area
                 // matching no single bit yields index 0.
@@ -256,12 +256,12 @@ namespace Obnedor
             if (dataManager.CurrentArea == SELECTED_AREA.MOUSE)
             {
                 // ネズミ番の場合は６～１００を扱うため、ボスの番号を変更する。
-                addStageNum = 5;
+                addStageNum = Consts.EXTRA_MOUSE_AREA_STAGE_COUNT;
             }
 
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < Consts.AREA_CONSTELLATION_COUNT; ++i)
             {
-                int bossNum = 20 + (20 * i) + addStageNum;
+                int bossNum = Consts.CONSTELLATION_STAGE_COUNT + (Consts.CONSTELLATION_STAGE_COUNT * i) + addStageNum;
                 if (stageNum <= bossNum)
                 {
                     return i;
@@ -373,11 +373,11 @@ namespace Obnedor
                 // In MOUSE, stage 25 gives 0 and stage 45 gives 1, indexing the first five
                 // animations. Other areas add 5 per constellation, so the second area's stage 40
                 // gives 1+5=6.
-                num = (Stagenum - 5) / 20 - 1;
+                num = (Stagenum - Consts.EXTRA_MOUSE_AREA_STAGE_COUNT) / Consts.CONSTELLATION_STAGE_COUNT - 1;
             }
             else
             {
-                num = Stagenum / 20 - 1 + (Constellations_INDEX * 5);
+                num = Stagenum / Consts.CONSTELLATION_STAGE_COUNT - 1 + (Constellations_INDEX * Consts.AREA_CONSTELLATION_COUNT);
             }
 
             //場所

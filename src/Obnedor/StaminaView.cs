@@ -86,7 +86,7 @@ namespace Obnedor
 			else
 			{
 				ShowTimerView();
-				shanghaiStatus.StaminaTime = 1800;
+				shanghaiStatus.StaminaTime = Consts.RECOVER_STAMINA_SECOND;
 				commonManager.SetRecoverStaminaTimer();
 			}
 		}

@@ -65,7 +65,7 @@ public sealed class DebugTool
 	public static void UnlockStage (int area, int stage) {
 		// Only an upper bound is checked; areas above 12 throw after stopping any indicator still
 		// showing.
-		if (area > 12) {
+		if (area > Consts.CHINESE_ZODIAC_COUNT) {
 			Indicator.Stop();
 			throw new ArgumentException();
 		}	
