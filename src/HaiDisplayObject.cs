@@ -742,8 +742,7 @@ public class HaiDisplayObject : MonoBehaviour
 	{
 		int spinum = spriteNameDictionary[type];
 
-		string spritename = string.Format("{0}{1:D3}", "pai_c_", spinum);
-		return spritename;
+		return string.Format("{0}{1:D3}", "pai_c_", spinum);
 	}
 	
 	private static void SetPosition(HaiDisplayObject hdo) {

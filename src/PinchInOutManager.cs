@@ -114,7 +114,7 @@ public class PinchInOutManager : MonoBehaviour
 	void Start()
 	{
 		// Captured once; a later resolution change does not update the center offset.
-		mScreenSize = new Vector2((float)Screen.width, (float)Screen.height);
+		mScreenSize = new Vector2(Screen.width, Screen.height);
 
 		if (VirtualScreenSize.x == 0 || VirtualScreenSize.y == 0)
 		{

@@ -33,9 +33,9 @@ public class TitleAutoImageSetter : MonoBehaviour{
 
 
 	//表中強調されているサイズ
-	private static float DEFAULT_SCREEN_RATE1 = (float)(DEFAULT_SCREEN_WIDTH1)/(float)(DEFAULT_SCREEN_HEIGHT);
-	private static float DEFAULT_SCREEN_RATE2 = (float)(DEFAULT_SCREEN_WIDTH2)/(float)(DEFAULT_SCREEN_HEIGHT);
-	private static float DEFAULT_SCREEN_RATE3 = (float)(DEFAULT_SCREEN_WIDTH3)/(float)(DEFAULT_SCREEN_HEIGHT3);
+	private static float DEFAULT_SCREEN_RATE1 = (float)DEFAULT_SCREEN_WIDTH1/DEFAULT_SCREEN_HEIGHT;
+	private static float DEFAULT_SCREEN_RATE2 = (float)DEFAULT_SCREEN_WIDTH2/DEFAULT_SCREEN_HEIGHT;
+	private static float DEFAULT_SCREEN_RATE3 = (float)DEFAULT_SCREEN_WIDTH3/DEFAULT_SCREEN_HEIGHT3;
 
 
 
@@ -87,8 +87,8 @@ public class TitleAutoImageSetter : MonoBehaviour{
 				// Linear position between the base and 1200x800 sizes. Example: 1080x720 gives
 				// (1080-960)/240 = 0.5 for width and (720-640)/160 = 0.5 for height, so scale 1 +
 				// 0.5*0.2 = 1.1.
-				float rate_def_width1 = (mScreenW - DEFAULT_SCREEN_WIDTH1)/((float)(DEFAULT_SCREEN_WIDTH3) - (float)(DEFAULT_SCREEN_WIDTH1));
-				float rate_def_height1 = (mScreenH - DEFAULT_SCREEN_HEIGHT)/((float)(DEFAULT_SCREEN_HEIGHT3) - (float)(DEFAULT_SCREEN_HEIGHT));
+				float rate_def_width1 = (mScreenW - DEFAULT_SCREEN_WIDTH1)/(DEFAULT_SCREEN_WIDTH3 - DEFAULT_SCREEN_WIDTH1);
+				float rate_def_height1 = (mScreenH - DEFAULT_SCREEN_HEIGHT)/(DEFAULT_SCREEN_HEIGHT3 - DEFAULT_SCREEN_HEIGHT);
 				float scale_width = 1.0f + rate_def_width1*DEFAULT_MAX_RATE; 
 				float scale_height = 1.0f + rate_def_height1*DEFAULT_MAX_RATE;
 				float set_scale = 1.0f; 

@@ -165,8 +165,7 @@ namespace Obnedor
 			bool isNeedLoadBundleWorkCondition = (shanghaiStatus.MaxArea > 1) || (shanghaiStatus.MaxStage >= 25);	// 上海が解禁される条件
 			
 			// This is false once any bundle is held, whichever name it has.
-			bool result = isNeedLoadBundleWorkCondition && !Instance.IsExist();
-			return result;
+			return isNeedLoadBundleWorkCondition && !Instance.IsExist();
 		}
 		
 		/// <summary>
@@ -174,8 +173,7 @@ namespace Obnedor
 		/// </summary>
 		public bool IsExist()
 		{
-			bool result = bundle.Count > 0;
-			return result;
+			return bundle.Count > 0;
 		}
     }
 }

@@ -381,8 +381,7 @@ namespace Obnedor
 		static CommunicationUtil CreateInstanceObject( string objectName )
 		{
 			GameObject obj = new GameObject( objectName, typeof( CommunicationUtil ) );
-			CommunicationUtil instance = obj.GetComponent<CommunicationUtil>();
-			return instance;
+			return obj.GetComponent<CommunicationUtil>();
 		}
 		
 		/// <summary>

@@ -143,7 +143,7 @@ namespace Obnedor
         /// </summary>
         private void TimeUpdate(CountUpTimer2 timer)
         {
-            int n = (int)startTime - (int)timer.timeCount;
+            int n = startTime - (int)timer.timeCount;
             if (n >= 0)
             {
                 this.gameTime.text = string.Empty + n;
@@ -812,7 +812,7 @@ namespace Obnedor
 
                 HaiObject[] gettables = shManager.getGettbleHaiList();
                 // Sorting by pairID makes the hint always point at the lowest available pair.
-                System.Array.Sort<HaiObject>(gettables, (x, y) => { return (int)(x.pairID - y.pairID); });
+                System.Array.Sort<HaiObject>(gettables, (x, y) => { return x.pairID - y.pairID; });
 
                 // Marks every gettable tile of that type, which can be more than two.
                 var hints = gettables.Where(hai => hai.type.ID == gettables[0].type.ID);
@@ -820,7 +820,7 @@ namespace Obnedor
                 // A pair ID is recorded only when it differs from the last one, so asking again
                 // for the same pair uses no extra hint.
                 if (hintList.Count <= 0 || hintList[hintList.Count - 1] != gettables[0].pairID) {
-                    hintList.Add((int)gettables[0].pairID);
+                    hintList.Add(gettables[0].pairID);
                 }
                 foreach (HaiObject hai in hints)
                 {

@@ -440,7 +440,7 @@ namespace Obnedor
 		    RankMaxNum = ShLib.CheckMaxScore(HaiKazu, false);
 
 			// Where the bar is filled, the score is capped at 1.0 so it never goes past full.
-			float barlength = (float)ScoreTotal / (float)RankMaxNum;
+			float barlength = (float)ScoreTotal / RankMaxNum;
 			barlength = barlength > 1 ? 1 : barlength;
 
 			ScoreBar.transform.localScale = new Vector3(barlength, 1, 1);
@@ -448,7 +448,7 @@ namespace Obnedor
 			int ArankNum = ShLib.CheckMaxScore(HaiKazu, true);
 			// The A-rank marker is shifted by its share of the maximum score across a 130-unit
 			// bar. Example: 6000 of 8000 gives 97.5.
-			float arank_Pos = (float)ArankNum / (float)RankMaxNum * 130;
+			float arank_Pos = (float)ArankNum / RankMaxNum * 130;
 			ArankLine.transform.localPosition = new Vector3(ArankLine.transform.localPosition.x + arank_Pos, ArankLine.transform.localPosition.y, 1);
 
 		    int RankTemp = ShLib.CheckRank(HaiKazu, ScoreTotal);
@@ -1002,7 +1002,7 @@ namespace Obnedor
 						GameObject[] parents = new GameObject[]{obj2.gameObject,obj1.gameObject};
 						ArrivalScore (parents, haiScore);
 						
-						float barlength = (float)ScoreTotal / (float)RankMaxNum;
+						float barlength = (float)ScoreTotal / RankMaxNum;
 
 						barlength = barlength > 1 ? 1 : barlength;
 
@@ -2099,7 +2099,7 @@ namespace Obnedor
 			if (!string.IsNullOrEmpty(prevcategory)) {
 				string[] strings2 = prevcategory.Split(',');
 				foreach (string s in strings2) {
-					prevCategory.Push(((ushort)(int.Parse(s))));
+					prevCategory.Push((ushort)int.Parse(s));
 				}
 			}
 			if (!string.IsNullOrEmpty(prevScoreHaiTypeString)) {

@@ -76,7 +76,7 @@ namespace ShanghaiLib
 
             // Worked example: 144 tiles with rate 0.1 give pairNum 36 and reserveNum 0 + 3*2 = 6,
             // so pairNum drops to 33. An odd remainder of 2 tiles adds one reserve slot.
-            reserveNum = (getHaiCount() % 4) / 2 + (int)((float)pairNum * set2_rate) * 2;
+            reserveNum = (getHaiCount() % 4) / 2 + (int)(pairNum * set2_rate) * 2;
 
             pairNum -= reserveNum / 2;
 
@@ -92,7 +92,7 @@ namespace ShanghaiLib
             // About a third of the pairs come from honours and the rest from suits. Example: 33
             // pairs give 11 honour faces and 22 suit faces; when one list runs dry the other
             // supplies the rest.
-            var actNum = (int)((float)pairNum * matActRate);
+            var actNum = (int)(pairNum * matActRate);
             matNum = pairNum - actNum;
             // add pair
             for (var i = 0; i < matNum; i++)
@@ -111,7 +111,7 @@ namespace ShanghaiLib
             }
 
             matNum = 0;
-            actNum = (int)((float)reserveNum * matActRate);
+            actNum = (int)(reserveNum * matActRate);
             matNum = reserveNum - actNum;
             // add reserve
             for (var i = 0; i < matNum; i++)
@@ -343,7 +343,7 @@ namespace ShanghaiLib
 
 
             // mat make ok
-            var matCountForAct = (int)((float)haiMat.Count * requestedSet2Rate);
+            var matCountForAct = (int)(haiMat.Count * requestedSet2Rate);
             for (var m = 0; m < matCountForAct; m++)
             {
                 var r = randomPickup(haiMat, rand);
