@@ -157,9 +157,7 @@ public class MFRequest : MonoBehaviour
     {
         get
         {
-            string retString = string.Empty;
-
-			retString = "http://api.example/nsh";
+            string retString = "http://api.example/nsh";
 			Debug.Log(string.Format("get ServerPhpURL {0}", retString));
 			return retString;
         }

@@ -206,9 +206,7 @@ namespace Obnedor
 
             dataManager = commonManager.GetOptionManager<DataManager>();
 
-            StageManager stagemanager = null;
-
-            stagemanager = ObnedorTools.CreateFromResourcePrefabInParent<StageManager>("Prefabs/Shanghai/MiniMap", gameObject);
+            StageManager stagemanager = ObnedorTools.CreateFromResourcePrefabInParent<StageManager>("Prefabs/Shanghai/MiniMap", gameObject);
 
             StageData sd = Instantiate(stagemanager.stagedata) as StageData;
 
@@ -254,8 +252,7 @@ namespace Obnedor
         /// </summary>
         private IEnumerator LoadModelBG()
         {
-            SceneLoader sl = null;
-            sl = SceneLoader.Create("ns_bg_bh_all", SceneLoader.LoadType.Additive);
+            SceneLoader sl = SceneLoader.Create("ns_bg_bh_all", SceneLoader.LoadType.Additive);
             bool isModelBGLoadFinish = false;
             sl.onFinished += () =>
             {

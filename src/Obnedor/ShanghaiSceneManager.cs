@@ -1950,26 +1950,26 @@ namespace Obnedor
                 }
                 continueDictionary.Add("undoList", undoList);
 				
-                string hogehoge = string.Empty;
+                string csv = string.Empty;
 				foreach (int i in getScoreHistory.Reverse()) {
-					hogehoge += (i + ",");
+					csv += (i + ",");
 				}
-				hogehoge = hogehoge.TrimEnd(',');
-				continueDictionary.Add("get_score_history", hogehoge);
+				csv = csv.TrimEnd(',');
+				continueDictionary.Add("get_score_history", csv);
 
-				hogehoge = string.Empty;
+				csv = string.Empty;
 				foreach (ushort i in prevCategory.Reverse()) {
-					hogehoge += (i + ",");
+					csv += (i + ",");
 				}
-				hogehoge = hogehoge.TrimEnd(',');
-				continueDictionary.Add("prev_category", hogehoge);
+				csv = csv.TrimEnd(',');
+				continueDictionary.Add("prev_category", csv);
 
-				hogehoge = string.Empty;
+				csv = string.Empty;
 				foreach (uint i in prevScoreHaiType.Reverse()) {
-					hogehoge += (i + ",");
+					csv += (i + ",");
 				}
-				hogehoge = hogehoge.TrimEnd(',');
-				continueDictionary.Add("prev_score_hai_type", hogehoge);
+				csv = csv.TrimEnd(',');
+				continueDictionary.Add("prev_score_hai_type", csv);
                 
 				dataManager.ContinueJson = continueDictionary;
 			} else {

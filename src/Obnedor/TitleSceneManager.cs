@@ -48,10 +48,7 @@ public class TitleSceneManager : SceneBase
     // ボタン表示切替え
     private void ShowButtonView()
     {   
-        GameObject adv  = null;
-        adv = buttonViewIOS;
-        
-        adv.SetActive(true);
+        buttonViewIOS.SetActive(true);
     }
 
     public void FinishDirection()
