@@ -24,7 +24,7 @@ public class AreaIconCotrol : MonoBehaviour
     private Color COLOR_SELECTED = new Color(1f, 0.5f, 0.5f);
 
     private string Message = string.Empty;
-    private bool flag = false;
+    private bool isUnlocked = false;
 
     // Use this for initialization
     void Start()
@@ -34,8 +34,8 @@ public class AreaIconCotrol : MonoBehaviour
     public void OnIcon(bool on, string msg)
     {
         Message = msg;
-        flag = on;
-        if (flag == false)
+        isUnlocked = on;
+        if (isUnlocked == false)
         {
             Lock.SetActive(true);
             AreaImage.color = COLOR_LOCK;
@@ -51,7 +51,7 @@ public class AreaIconCotrol : MonoBehaviour
 
     public void OnMessage()
     {
-        if (flag == true)
+        if (isUnlocked == true)
         {
             if (Renvotor.DebugTool.IS_COMMUNICATION) {
                 SendGetStageInfo();

@@ -47,7 +47,7 @@ public class TitleAutoImageSetter : MonoBehaviour{
 		getPosLogoDef = mTitleLogo.transform.localPosition;
 
 
-		bool isFlag = false;
+		bool isAdjusted = false;
 		Vector3 vec_scale_grad1;
 		Vector3 vec_scale_grad2;
 		Vector3 vec_pos1;
@@ -76,10 +76,10 @@ public class TitleAutoImageSetter : MonoBehaviour{
 				mStartImage.transform.localScale = new Vector3(vec_scale_grad2.x * 1.2f ,vec_scale_grad2.y * 1.2f, vec_scale_grad2.z);
 				mTitleLogo.transform.localPosition = new Vector3(vec_pos1.x + 20 , vec_pos1.y - 40 , vec_pos1.z );
 				mStartImage.transform.localPosition = new Vector3(vec_pos2.x + 50 , vec_pos2.y - 100 , vec_pos2.z );
-				isFlag = true;
+				isAdjusted = true;
 			}
 		}
-		if( !isFlag )
+		if( !isAdjusted )
 		{
 			// Skipped when the width is 960 or 1136, or the height is 640.
 			if( mScreenW != DEFAULT_SCREEN_WIDTH1 && mScreenW != DEFAULT_SCREEN_WIDTH2 && mScreenH != DEFAULT_SCREEN_HEIGHT )

@@ -94,13 +94,13 @@ namespace Obnedor
 				private void WriteFile ()
 				{
 						// These keys must match the ones ReadFile looks up.
-						Dictionary<string, object> test = new Dictionary<string, object> { 
+						Dictionary<string, object> options = new Dictionary<string, object> { 
 								{ "is_playing_bgm", IsPlayingBgm },
 								{ "is_playing_se", IsPlayingSe },
 								{ "is_3d_view", Is3dView },
 						};
 						DataManager dataManager = UserDataUtil.GetDataManager ();
-						string pairs = Json.Serialize (test);
+						string pairs = Json.Serialize (options);
 
 						// ファイルを保存する
 						dataManager.writeBytesFromText (FILE_PATH, pairs);

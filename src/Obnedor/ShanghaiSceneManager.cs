@@ -1306,8 +1306,8 @@ namespace Obnedor
 				if (isHeart && gettables [0].pairID != hint) {
 					bool isOverlap = hint == HINT_RESET_COUNT && gettables[0].pairID == hintList[hintList.Count - 1];
 					if (!isOverlap) {
-						bool uswSkipHintPopup = PlayerPrefsManager.IsDisableUseCrystalPiecePopup();
-						if (uswSkipHintPopup) {
+						bool isDisablePopup = PlayerPrefsManager.IsDisableUseCrystalPiecePopup();
+						if (isDisablePopup) {
 							ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
 							if (status.CrystalPieceCnt >= 1) {
 								UseCrystalPieceHint();
@@ -1336,8 +1336,8 @@ namespace Obnedor
 			SelectMenu = MainGameMenu.ButtonType.Undo;
 
 			if (UsePiece && undoBuffer.Count > 0 && UndoCount <= 0) {
-				bool uswSkipUndoPopup = PlayerPrefsManager.IsDisableUseCrystalPiecePopup ();
-				if (uswSkipUndoPopup) {
+				bool isDisablePopup = PlayerPrefsManager.IsDisableUseCrystalPiecePopup ();
+				if (isDisablePopup) {
 					ShanghaiStatus status = UserDataUtil.GetShanghaiStatus ();
 					if (status.CrystalPieceCnt >= 8) {
 						UseCrystalPieceUndo ();
@@ -1400,8 +1400,8 @@ namespace Obnedor
 
 			if (!IsSufficientStageRetryCount(1)) {
 				if (UsePiece) {
-					bool uswRetryPopup = PlayerPrefsManager.IsDisableUseCrystalPiecePopup();
-					if (uswRetryPopup) {
+					bool isDisablePopup = PlayerPrefsManager.IsDisableUseCrystalPiecePopup();
+					if (isDisablePopup) {
 						ShanghaiStatus status = UserDataUtil.GetShanghaiStatus();
 						if (status.CrystalPieceCnt >= Consts.NEED_RETRY_CRYSTAL_PIECE) {
 							OpenRetryUseCrystalPiecePopup();
