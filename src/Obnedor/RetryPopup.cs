@@ -210,7 +210,7 @@ namespace Obnedor
             {
                 case ViewType.Normal:
                 case ViewType.ShortageStamina:
-                    if (scene.StageRetryCnt != Consts.INFINITE_STAGE_RETRY_COUNT)
+                    if (!scene.IsInfiniteStageRetryCount())
                     {
                         if (UserDataUtil.IsSufficientStamina(1) == false)
                         {

@@ -959,7 +959,7 @@ namespace Obnedor
         {
             ShanghaiStatus ShStatus = UserDataUtil.GetShanghaiStatus();
 
-            if(stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
+            if(IsInfiniteStageRetryCount())
             {
                 undoNum = retryNum = 0;
             }
@@ -985,7 +985,7 @@ namespace Obnedor
         {
             get
             {
-                if (stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
+                if (IsInfiniteStageRetryCount())
                 {
                     return maxUndoNum + 1;
                 }
@@ -998,7 +998,7 @@ namespace Obnedor
         {
             get
             {
-                if (stageRetryCnt == Consts.INFINITE_STAGE_RETRY_COUNT)
+                if (IsInfiniteStageRetryCount())
                 {
                     return Consts.INFINITE_STAGE_RETRY_COUNT;
                 }
@@ -1158,7 +1158,7 @@ namespace Obnedor
             ShanghaiStatus ShStatus = UserDataUtil.GetShanghaiStatus();
             #region 不具合Fix← undoとretryカウントが増える不具合(retryStageの方の関数だけが呼ばれるとき、UndoCountにも Retryが適応されるため)
             // With unlimited retries the used count is not increased.
-            if (stageRetryCnt != Consts.INFINITE_STAGE_RETRY_COUNT)
+            if (!IsInfiniteStageRetryCount())
             {
                 retryNum++;
             }
